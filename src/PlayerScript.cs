@@ -182,11 +182,13 @@ public class PlayerScript : MonoBehaviour
 	bool PressingFlipForw = false, PressingFlipBack = false;
 	
 	[HideInInspector]
-	public Vector2[] GUIPositions= new Vector2[16],
-	GUISizes= new Vector2[15];
+	public Vector2[] GUIPositions= {new Vector2(0.68f, 0.45f), new Vector2(0.84f, 0.22f), new Vector2(0.56f, 0.22f), new Vector2(0.7f, 0.22f), new Vector2(0.02f, 0.45f), new Vector2(0.02f, 0.72f), new Vector2(0.16f, 0.72f), new Vector2(0.3f, 0.72f),
+		Vector2.zero, new Vector2(0.16f, 0.45f), Vector2.zero, Vector2.zero, new Vector2(0.5f, 0.1f), new Vector2(0.5f, 0.2f), new Vector2(0.02f, 0.02f), new Vector2(0.4f, 0.3f)},
+	GUISizes= {new Vector2(0.3f, 0.3f), new Vector2(0.12f, 0.12f), new Vector2(0.12f, 0.12f), new Vector2(0.12f, 0.12f), new Vector2(0.12f, 0.12f), new Vector2(0.12f, 0.12f), new Vector2(0.12f, 0.12f), new Vector2(0.12f, 0.12f),
+		Vector2.zero, new Vector2(0.12f, 0.12f), Vector2.zero, Vector2.zero, Vector2.zero, Vector2.zero, new Vector2(0.3f, 0.08f)};
 	
 	[HideInInspector]
-	public Color GUIColor;
+	public Color GUIColor = Color.white;
 	
 	int ToFlyOut;
 	public Transform EyeTransform;
@@ -1855,7 +1857,7 @@ public class PlayerScript : MonoBehaviour
 							if (Input.GetTouch(i).phase == TouchPhase.Began)
 							{
 								Rect rec= new Rect(_ScreenWidth* GUIPositions[1].x,_ScreenHeight* GUIPositions[1].y,_ScreenWidth* GUISizes[1].x,_ScreenWidth* GUISizes[1].y);
-								if (rec.Contains(Input.GetTouch(i).position))
+								if (rec.Contains(new Vector2(Input.GetTouch(i).position.x, Screen.height - Input.GetTouch(i).position.y)))
 								{
 									DropDown();
 									return;
