@@ -51,7 +51,7 @@ namespace UnityEngine
 	public class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
-		internal bool activeSelf = true;
+		public bool activeSelf { get; internal set; } = true;
 		public int layer;
 		public string tag = "Untagged";
 		public Transform transform => (Transform)components[0];
