@@ -7,6 +7,16 @@ static class Ride
 {
 	public static RideScene Start(params string[] lines) => new RideScene().Play(lines);
 
+	// A scene whose rider rides from that place, heading and speed.
+	public static RideScene From(float x, float z, float heading, float speed)
+	{
+		RideScene scene = Start("frames 2");
+		scene.Player.transform.position = new Vector3(x, 0.679f, z);
+		scene.Player.transform.eulerAngles = new Vector3(0, heading, 0);
+		scene.Player.Speed = speed;
+		return scene;
+	}
+
 	public static RideScene Play(this RideScene scene, params string[] lines)
 	{
 		foreach (string line in lines)

@@ -19,10 +19,7 @@ public class RiderTests
 		scene.Play("frames 25 Up Right");
 		Assert.True(scene.Player.transform.forward.x > 0.3f);
 
-		scene = Ride.Start("frames 2");
-		scene.Player.transform.position = new Vector3(30, 0.679f, 8);
-		scene.Player.Speed = 12;
-		scene.Play("frames 75");
+		scene = Ride.From(30, 8, 0, 12).Play("frames 75");
 		Assert.True(scene.Player.transform.position.y > 1.5f);
 		Assert.True(scene.Player.Speed < 12 - 1.5f * 0.9f - 2);
 	}
@@ -30,10 +27,7 @@ public class RiderTests
 	[Fact]
 	public void AWallAheadTurnsTheRiderFakieAtSpeedThreeOrCrashesAboveEleven()
 	{
-		RideScene scene = Ride.Start("frames 2");
-		scene.Player.transform.position = new Vector3(0, 0.679f, -8);
-		scene.Player.transform.eulerAngles = new Vector3(0, 180, 0);
-		scene.Player.Speed = 6;
+		RideScene scene = Ride.From(0, -8, 180, 6);
 		for (int frame = 0; frame < 200 && scene.Player.transform.forward.z < 0; frame++)
 			scene.Run("frames 1");
 		Assert.True(scene.Player.transform.forward.z > 0.99f);
@@ -122,9 +116,7 @@ public class RiderTests
 	[Fact]
 	public void ACrashSpawnsTheRagdollWithTheClothesAndBringsTheRiderBack()
 	{
-		RideScene scene = Ride.Start("frames 2");
-		scene.Player.transform.eulerAngles = new Vector3(0, 180, 0);
-		scene.Player.Speed = 15;
+		RideScene scene = Ride.From(0, 0, 180, 15);
 		for (int frame = 0; frame < 200 && scene.Menu.Falls == 0; frame++)
 			scene.Run("frames 1 Up");
 		GameObject ragDoll = GameObject.Find("RagDollPfb(Clone)");
@@ -184,7 +176,7 @@ public class RiderTests
 	}
 
 	[Fact]
-	public void ACopingWithJumpHeldFliesUpToThePeakAndBackDownOrDropsInOnY()
+	public void ACopingWithJumpHeldOrToFlyOutFliesUpToThePeakAndBackDownOrDropsInOnY()
 	{
 		RideScene scene = Ride.Start("frames 50 Up", "frames 5 Up Space", "coping");
 		float start = scene.Player.transform.position.y;
@@ -196,6 +188,10 @@ public class RiderTests
 		}
 		Assert.True(top > start + 3);
 		Assert.True(scene.Player.transform.position.y < top - 1);
+		scene = Ride.Start("pref ToFlyOut 1", "frames 50 Up", "coping", "frames 30 Up");
+		Assert.True(scene.Player.transform.position.y > start + 2);
+		scene = Ride.Start("frames 50 Up", "coping", "frames 30 Up");
+		Assert.True(scene.Player.transform.position.y < start + 1);
 
 		scene = Ride.Start().Jump().Play("frames 10", "coping", "frames 20");
 		Assert.True(scene.Sounds.SlideSource.isPlaying);
@@ -220,11 +216,7 @@ public class RiderTests
 	[Fact]
 	public void AGlancingWallHitInTheAirRidesTheWallUntilTheJump()
 	{
-		RideScene scene = Ride.Start("frames 2");
-		scene.Player.transform.position = new Vector3(0, 0.679f, -12.5f);
-		scene.Player.transform.eulerAngles = new Vector3(0, 250, 0);
-		scene.Player.Speed = 8;
-		scene.Play("frames 10 Up Space", "frames 14 Up");
+		RideScene scene = Ride.From(0, -12.5f, 250, 8).Play("frames 10 Up Space", "frames 14 Up");
 		Assert.Equal(-1, scene.Anim.GetInteger("WallRide"));
 		Assert.True(scene.Player.transform.forward == new Vector3(-1, 0, 0));
 		scene.Play("frames 2 Space", "frames 1");

@@ -108,7 +108,6 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
 		public TouchPhase phase;
 	}
@@ -136,8 +135,8 @@ namespace UnityEngine
 			touches.Clear();
 			for (int i = 0; i < Math.Max(fingers.Count, lastFingers.Count); i++)
 				touches.Add(i < fingers.Count
-					? new Touch { fingerId = i, position = fingers[i], phase = i < lastFingers.Count ? TouchPhase.Stationary : TouchPhase.Began }
-					: new Touch { fingerId = i, position = lastFingers[i], phase = TouchPhase.Ended });
+					? new Touch { position = fingers[i], phase = i < lastFingers.Count ? TouchPhase.Stationary : TouchPhase.Began }
+					: new Touch { position = lastFingers[i], phase = TouchPhase.Ended });
 			lastFingers = fingers.ToList();
 		}
 

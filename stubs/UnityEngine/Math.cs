@@ -19,7 +19,6 @@ namespace UnityEngine
 			float m = a.magnitude * b.magnitude;
 			return m < 1e-15f ? 0 : MathF.Acos(Math.Clamp((a.x * b.x + a.y * b.y) / m, -1, 1)) * Mathf.Rad2Deg;
 		}
-		public override string ToString() => $"({x:F1}, {y:F1})";
 	}
 
 	public struct Vector3
@@ -154,7 +153,6 @@ namespace UnityEngine
 		public static Color white => new Color(1, 1, 1);
 		public static Color green => new Color(0, 1, 0);
 		public static Color red => new Color(1, 0, 0);
-		public override string ToString() => $"RGBA({r:F1}, {g:F1}, {b:F1}, {a:F2})";
 	}
 
 	public struct Rect
@@ -162,7 +160,6 @@ namespace UnityEngine
 		public float x, y, width, height;
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 		public bool Contains(Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
-		public override string ToString() => $"({x:F0},{y:F0} {width:F0}x{height:F0})";
 	}
 
 	public enum Space { World, Self }

@@ -55,7 +55,6 @@ namespace UnityEngine
 		public int layer;
 		public string tag = "Untagged";
 		public Transform transform => (Transform)components[0];
-		public GameObject gameObject => this;
 
 		public GameObject(string name = "New Game Object")
 		{
@@ -110,10 +109,8 @@ namespace UnityEngine
 		internal override bool Alive => !destroyed && gameObject;
 		public Transform transform => gameObject.transform;
 		public override string name { get => gameObject.name; set => gameObject.name = value; }
-		public string tag => gameObject.tag;
 		public Component GetComponent(Type type) => gameObject.GetComponent(type);
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
-		public void SendMessage(string method) => gameObject.SendMessage(method);
 
 		internal virtual Component Clone(GameObject owner)
 		{
@@ -136,7 +133,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		Transform parentTransform;
 		internal readonly List<Transform> children = new List<Transform>();
@@ -160,7 +157,6 @@ namespace UnityEngine
 		public Transform root => parent == null ? this : parent.root;
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
-		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
 		public Transform Find(string path)
 		{
