@@ -31,7 +31,7 @@ public class SoundScript : MonoBehaviour {
 	}
 
 	// Starts a looping source unless it already plays, so the loop doesn't restart every frame.
-	public virtual void Loop (AudioSource source, bool on) {
+	static void Loop (AudioSource source, bool on) {
 		source.loop = true;
 		if (!on)
 			source.Stop();

@@ -17,7 +17,7 @@ namespace UnityEngine
 		internal static readonly List<(MonoBehaviour owner, string method, float at)> Invokes = new List<(MonoBehaviour, string, float)>();
 		static int frame;
 
-		/// <summary>Empties the scene and sets time, input, settings and screen back to their start.</summary>
+		/// <summary>Empties the scene and sets time, input and settings back to their start.</summary>
 		public static void Reset()
 		{
 			Objects.Clear(); Coroutines.Clear(); Invokes.Clear();
