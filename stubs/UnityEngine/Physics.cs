@@ -57,10 +57,11 @@ namespace UnityEngine
 		public void AddForce(Vector3 f) => force += f;
 		public void AddForceAtPosition(Vector3 f, Vector3 position) => force += f;
 
-		// Moves a free body by its velocity under gravity; a force acts for one step.
+		// Moves a free body by its velocity under gravity; a force acts for one step. A kinematic body is
+		// moved by its transform alone and keeps no velocity.
 		internal void Step(Vector3 start)
 		{
-			if (isKinematic) { force = Vector3.zero; return; }
+			if (isKinematic) { force = velocity = Vector3.zero; return; }
 			velocity += force / mass * Time.fixedDeltaTime + Physics.gravity * Time.deltaTime;
 			force = Vector3.zero;
 			transform.position = start + velocity * Time.deltaTime;
