@@ -35,17 +35,17 @@ public class RideScene
 	public RideScene()
 	{
 		Engine.Reset();
-		Box("Ground", GroundLayer, null, new Vector3(0, -0.5f, 0), new Vector3(400, 1, 400));
-		Wall = Box("Wall", GroundLayer, null, new Vector3(0, 2, -15), new Vector3(40, 4, 1));
+		Box("Ground", GroundLayer, new Vector3(0, -0.5f, 0), new Vector3(400, 1, 400));
+		Wall = Box("Wall", GroundLayer, new Vector3(0, 2, -15), new Vector3(40, 4, 1));
 		// A 20 degree kicker whose foot lies on the ground at z 15.
-		Ramp = Box("Ramp", GroundLayer, null, new Vector3(30, 1.24f, 20), new Vector3(6, 1, 10));
+		Ramp = Box("Ramp", GroundLayer, new Vector3(30, 1.24f, 20), new Vector3(6, 1, 10));
 		Ramp.eulerAngles = new Vector3(-20, 0, 0);
 		// The rail's pivot is its start; its box runs 12 ahead of it.
-		Rail = Box("Rail", RailLayer, null, new Vector3(-10, 0.3f, 0), new Vector3(0.1f, 0.1f, 12));
+		Rail = Box("Rail", RailLayer, new Vector3(-10, 0.3f, 0), new Vector3(0.1f, 0.1f, 12));
 		Rail.GetComponent<BoxCollider>().center = new Vector3(0, 0, 6);
-		Coping = Box("Coping", CopingLayer, null, new Vector3(10, 3, 0), new Vector3(10, 0.2f, 0.2f));
+		Coping = Box("Coping", CopingLayer, new Vector3(10, 3, 0), new Vector3(10, 0.2f, 0.2f));
 		Coping.gameObject.AddComponent<CopingScript>();
-		DropIn = Box("DropIn", TriggerLayer, null, new Vector3(-20, 1, 0), new Vector3(2, 2, 2));
+		DropIn = Box("DropIn", TriggerLayer, new Vector3(-20, 1, 0), new Vector3(2, 2, 2));
 		DropIn.gameObject.AddComponent<DropInScript>();
 		foreach (Transform trigger in new[] {Rail, Coping, DropIn})
 			trigger.GetComponent<BoxCollider>().isTrigger = true;
@@ -152,10 +152,9 @@ public class RideScene
 		}
 	}
 
-	static Transform Box(string name, int layer, Transform parent, Vector3 position, Vector3 size)
+	static Transform Box(string name, int layer, Vector3 position, Vector3 size)
 	{
 		var go = new GameObject(name) {layer = layer};
-		go.transform.parent = parent;
 		go.transform.position = position;
 		go.AddComponent<BoxCollider>().size = size;
 		return go.transform;
