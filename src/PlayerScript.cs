@@ -1840,7 +1840,10 @@ public class PlayerScript : MonoBehaviour
 				SlidePos.y = _transform.position.y;
 				float Distatnough = Vector3.Distance(_transform.position,SlidePos);
 				if (Distatnough > SlideDist)
+				{
 					ForceStopSlide();
+					return;
+				}
 				if (OnPC)
 				{
 					if (Sliding.gameObject.layer == 12 && Input.GetKeyDown(KeyCode.Y))
@@ -3777,7 +3780,9 @@ public class PlayerScript : MonoBehaviour
 		// own line.
 		if (CurTrickName.EndsWith("Manual"))
 		{
+			float KeptTmp = FlippedTmp;
 			ReleaseTrickName();
+			FlippedTmp = KeptTmp;
 			SpawnTrickName(trickname);
 		}
 		else

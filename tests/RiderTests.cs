@@ -67,6 +67,11 @@ public class RiderTests
 		scene.Land();
 		Assert.Equal(350, scene.Menu.Points);
 		Assert.Equal(0, scene.Menu.Falls);
+
+		scene = Ride.Start("frames 30 Up", "frames 10 Up R", "frames 40", "frames 28 Up Space", "frames 2 Up");
+		int manual = scene.Points();
+		scene.Play("frames 25 Right").Land();
+		Assert.Equal(manual + 100, scene.Menu.Points);
 	}
 
 	[Fact]
@@ -170,6 +175,11 @@ public class RiderTests
 		Assert.Equal(5, scene.Player.Speed, 1);
 		scene.Land();
 		Assert.True(scene.Menu.Points > points);
+
+		scene = Ride.Start("frames 60 Up", "rail", "frames 20", "frames 20 Right", "frames 20 Left", "frames 20 Right", "frames 20 Left");
+		Assert.True(scene.Player.Grounded);
+		Assert.False(scene.Sounds.SlideSource.isPlaying);
+		Assert.InRange(scene.Menu.Points, 240, 260);
 
 		scene = Ride.Start("frames 8 Up", "rail", "frames 300");
 		Assert.Equal(1, scene.Menu.Falls);
