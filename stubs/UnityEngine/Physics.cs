@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's physics: ray casts against box colliders, and a plain
-// Rigidbody step (velocity, gravity, one-step forces, spheres kept out of static boxes).
+// Rigidbody step (velocity, gravity, one-step forces, spheres kept out of static boxes with contact friction).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -71,6 +71,7 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+		const float Friction = 0.6f;
 
 		static IEnumerable<BoxCollider> Boxes() => Engine.Objects.Where(o => o.activeInHierarchy)
 			.SelectMany(o => o.components.OfType<BoxCollider>()).Where(b => b.enabled);
@@ -142,7 +143,11 @@ namespace UnityEngine
 					normal = rot * normal;
 					body.transform.position += normal * push;
 					float into = Vector3.Dot(body.velocity, normal);
-					if (into < 0) body.velocity -= normal * into;
+					if (into >= 0) continue;
+					body.velocity -= normal * into;
+					// Coulomb friction at the contact: the push-out's impulse slows the sliding velocity.
+					Vector3 slide = body.velocity - normal * Vector3.Dot(body.velocity, normal);
+					if (slide.magnitude > 0) body.velocity -= slide * Math.Min(1, Friction * -into / slide.magnitude);
 				}
 			}
 		}
