@@ -31,6 +31,7 @@ public class RideScene
 	public readonly Transform Camera, Wall, Ramp, Rail, Coping, DropIn;
 	long seen;
 	float stateSince;
+	int heard;
 
 	public RideScene()
 	{
@@ -171,6 +172,7 @@ public class RideScene
 			case "pref": PlayerPrefs.SetFloat(words[1], Number(words[2])); return null;
 			case "mode": Menu.GameMode = int.Parse(words[1]); return null;
 			case "touchscreen": Player.OnPC = false; return null;
+			case "reset": Player.ResetPlayer(); return null;
 			case "frames": Frames(int.Parse(words[1]), words.Skip(2)); return Report();
 			default: Contact(words[0]); return null;
 		}
@@ -224,6 +226,8 @@ public class RideScene
 				Player.Slide(Rail, Rail.GetComponent<BoxCollider>().size.x / 2, false);
 				break;
 			case "coping" when Player.Grounded:
+				// The coping tops a vert 3 above the floor: the rider is brought up to it, as riding up the vert would.
+				rider.position += Vector3.up * 3;
 				Coping.position = rider.position + ahead * 0.5f;
 				Coping.rotation = Quaternion.LookRotation(-ahead);
 				Player.VertAir(Coping);
@@ -289,13 +293,29 @@ public class RideScene
 		return Player.TrickStateNames[again];
 	}
 
-	/// <summary>The time, the rider, the score, the live labels and what OnGUI drew in the last frame.</summary>
+	/// <summary>The time, the rider, the score, the live labels, what OnGUI drew in the last frame, the camera,
+	/// the sounds of the line, the ad and, in game mode 1, the trick names MenuToMap received.</summary>
 	public string Report()
 	{
-		var labels = UnityEngine.Object.FindObjectsOfType<GUIText>().Select(label => $"\"{label.text}\"");
-		return string.Format(CultureInfo.InvariantCulture,
-			"{0,6:F2}s pos {1} speed {2:F1} {3} state {4} | score {5} line {6} crashes {7} | labels {8} | gui {9}",
-			Time.time, Player.transform.position, Player.Speed, Player.Grounded ? "ground" : "air", Anim.StateName,
-			Menu.Points, Menu.LongestLine, Menu.Falls, string.Join(" ", labels), string.Join(", ", GUI.Drawn));
+		var labels = UnityEngine.Object.FindObjectsOfType<GUIText>().Select(label => $"\"{label.text}\"" + Colour(label.color));
+		List<string> sounds = Sounds.OneShotSource.OneShots.Skip(heard).Select(clip => clip.name).ToList();
+		heard = Sounds.OneShotSource.OneShots.Count;
+		foreach (AudioSource loop in new[] {Sounds.SlideSource, Sounds.ClickSource}.Where(source => source.isPlaying))
+			sounds.Add(string.Format(CultureInfo.InvariantCulture, "{0} {1:F2}", loop.clip.name, loop.volume));
+		if (AudioListener.volume == 0)
+			sounds.Add("muted");
+		string report = string.Format(CultureInfo.InvariantCulture,
+			"{0,6:F2}s pos {1} rot {2} model {3:F0} speed {4:F1} {5} state {6} | score {7} line {8} crashes {9} | labels {10} | gui {11} | camera {12}{13} | sounds {14} | ad {15}",
+			Time.time, Player.transform.position, Player.transform.eulerAngles, Player.Model.localEulerAngles.y, Player.Speed,
+			Player.Grounded ? "ground" : "air", Anim.StateName, Menu.Points, Menu.LongestLine, Menu.Falls, string.Join(" ", labels),
+			string.Join(", ", GUI.Drawn), Camera.position, Camera.parent == Player.EyeTransform ? " eye" : "", string.Join(", ", sounds),
+			!Ad ? "gone" : Ad.BannerShown ? "shown" : "dropped");
+		if (Menu.GameMode == 1)
+			report += " | released " + string.Join(" ", Menu.ReleasedTricks.Select(name => $"\"{name}\""));
+		return report;
 	}
+
+	static string Colour(Color colour) =>
+		colour.Equals(Color.white) ? "" : colour.Equals(Color.green) ? " green" : colour.Equals(Color.red) ? " red"
+		: string.Format(CultureInfo.InvariantCulture, " rgb({0:F2}, {1:F2}, {2:F2})", colour.r, colour.g, colour.b);
 }

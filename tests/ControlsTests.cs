@@ -99,10 +99,10 @@ public class ControlsTests
 		Assert.True(scene.Sounds.ClickSource.isPlaying);
 		Assert.Equal(scene.Player.Speed / 18, scene.Sounds.ClickSource.volume, 1);
 		scene.Jump();
-		Assert.Equal("jump", scene.Sounds.OneShotSource.LastOneShot.name);
+		Assert.Equal("jump", scene.Sounds.OneShotSource.OneShots.Last().name);
 		Assert.True(scene.Sounds.OneShotSource.isPlaying);
 		scene.Land();
-		Assert.Equal("land", scene.Sounds.OneShotSource.LastOneShot.name);
+		Assert.Equal("land", scene.Sounds.OneShotSource.OneShots.Last().name);
 		scene.Play("rail", "frames 10");
 		Assert.True(scene.Sounds.SlideSource.isPlaying && scene.Sounds.SlideSource.loop);
 	}

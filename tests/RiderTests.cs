@@ -198,6 +198,9 @@ public class RiderTests
 		}
 		Assert.True(top > start + 3);
 		Assert.True(scene.Player.transform.position.y < top - 1);
+		scene.Play("frames 60");
+		Assert.True(scene.Player.Grounded);
+		Assert.Equal(0, scene.Menu.Falls);
 		scene = Ride.Start("pref ToFlyOut 1", "frames 50 Up", "coping", "frames 30 Up");
 		Assert.True(scene.Player.transform.position.y > start + 2);
 		scene = Ride.Start("frames 50 Up", "coping", "frames 30 Up");

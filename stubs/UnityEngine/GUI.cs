@@ -66,14 +66,14 @@ namespace UnityEngine
 		public bool loop;
 		public float volume = 1;
 		float playing = -1, oneShotUntil = -1;
-		/// <summary>Host: the last clip played once.</summary>
-		public AudioClip LastOneShot { get; private set; }
+		/// <summary>Host: the clips played once, oldest first.</summary>
+		public readonly List<AudioClip> OneShots = new List<AudioClip>();
 		public bool isPlaying => playing >= 0 && (loop || Time.time < playing + clip.length) || Time.time < oneShotUntil;
 		public void Play() => playing = Time.time;
 		public void Stop() => playing = oneShotUntil = -1;
 		public void PlayOneShot(AudioClip oneShot)
 		{
-			LastOneShot = oneShot;
+			OneShots.Add(oneShot);
 			oneShotUntil = Time.time + oneShot.length;
 		}
 	}
