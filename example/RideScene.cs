@@ -173,6 +173,7 @@ public class RideScene
 			case "mode": Menu.GameMode = int.Parse(words[1]); return null;
 			case "touchscreen": Player.OnPC = false; return null;
 			case "reset": Player.ResetPlayer(); return null;
+			case "challenge": Menu.ChallengeTargets = words.Skip(1).Select(Number).ToArray(); Menu.ChallengeDone = false; return null;
 			case "frames": Frames(int.Parse(words[1]), words.Skip(2)); return Report();
 			default: Contact(words[0]); return null;
 		}
@@ -294,7 +295,7 @@ public class RideScene
 	}
 
 	/// <summary>The time, the rider, the score, the live labels, what OnGUI drew in the last frame, the camera,
-	/// the sounds of the line, the ad and, in game mode 1, the trick names MenuToMap received.</summary>
+	/// the sounds of the line, the ad, in game mode 1 the trick names MenuToMap received, and a challenge done.</summary>
 	public string Report()
 	{
 		var labels = UnityEngine.Object.FindObjectsOfType<GUIText>().Select(label => $"\"{label.text}\"" + Colour(label.color));
@@ -312,6 +313,8 @@ public class RideScene
 			!Ad ? "gone" : Ad.BannerShown ? "shown" : "dropped");
 		if (Menu.GameMode == 1)
 			report += " | released " + string.Join(" ", Menu.ReleasedTricks.Select(name => $"\"{name}\""));
+		if (Menu.ChallengeDone)
+			report += " | challenge done";
 		return report;
 	}
 

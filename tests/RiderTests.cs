@@ -247,4 +247,16 @@ public class RiderTests
 		Assert.Equal(0, scene.Anim.GetInteger("Manual"));
 		Assert.Equal(1, scene.Player.JumpCharge);
 	}
+
+	[Fact]
+	public void AChallengeIsDoneOnceALandingReachesItsTargetAndNotBefore()
+	{
+		RideScene scene = Ride.Start("challenge 0 0 0 0 400").Jump().Play("frames 3 1", "frames 2");
+		scene.Land();
+		Assert.Equal(300, scene.Menu.Points);
+		Assert.False(scene.Menu.ChallengeDone);
+		scene.Jump().Play("frames 3 1", "frames 2", "frames 3 2", "frames 2");
+		scene.Land();
+		Assert.True(scene.Menu.ChallengeDone);
+	}
 }
