@@ -241,7 +241,7 @@ public class RiderTests
 	{
 		RideScene scene = Ride.Start("frames 50 Up", "frames 5 Up T");
 		scene.Player.Model.localEulerAngles = new Vector3(0, 180, 0);
-		scene.Player.ResetPlayer();
+		scene.Play("reset");
 		Assert.True(scene.Player.Model.localEulerAngles == Vector3.zero);
 		Assert.Equal("SitIdle", scene.Anim.StateName);
 		Assert.Equal(0, scene.Anim.GetInteger("Manual"));
