@@ -318,7 +318,6 @@ public class RideScene
 		return report;
 	}
 
-	static string Colour(Color colour) =>
-		colour.Equals(Color.white) ? "" : colour.Equals(Color.green) ? " green" : colour.Equals(Color.red) ? " red"
-		: string.Format(CultureInfo.InvariantCulture, " rgb({0:F2}, {1:F2}, {2:F2})", colour.r, colour.g, colour.b);
+	// The game's labels are white, green or red.
+	static string Colour(Color colour) => colour.Equals(Color.green) ? " green" : colour.Equals(Color.red) ? " red" : "";
 }

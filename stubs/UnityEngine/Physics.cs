@@ -145,9 +145,9 @@ namespace UnityEngine
 					float into = Vector3.Dot(body.velocity, normal);
 					if (into >= 0) continue;
 					body.velocity -= normal * into;
-					// Coulomb friction at the contact: the push-out's impulse slows the sliding velocity.
-					Vector3 slide = body.velocity - normal * Vector3.Dot(body.velocity, normal);
-					if (slide.magnitude > 0) body.velocity -= slide * Math.Min(1, Friction * -into / slide.magnitude);
+					// Coulomb friction at the contact: the push-out's impulse slows what is left, the sliding velocity.
+					float slip = body.velocity.magnitude;
+					if (slip > 0) body.velocity -= body.velocity * Math.Min(1, Friction * -into / slip);
 				}
 			}
 		}
