@@ -9,7 +9,7 @@ public class DropInScript : MonoBehaviour {
 		Transform rootObj = col.transform.root;
 		// The look target lies below the object and the up hint points along world forward, so the
 		// root ends up facing straight down.
-		rootObj.LookAt(rootObj.position + Vector3.up * -10, rootObj.position + Vector3.forward * 10);
+		rootObj.LookAt(rootObj.position + Vector3.up * -10, Vector3.forward * 10);
 	}
 	
 	// Update is called once per frame

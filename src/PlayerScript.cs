@@ -2256,7 +2256,7 @@ public class PlayerScript : MonoBehaviour
 				{
 					float CTA = Mathf.Clamp(AngleModeller, 10, 20);
 					float Tegel = CTA * 0.1f*Tim;
-					if (Time.time > LastVertTime + 0.8f)
+					if (Time.time < LastVertTime + 0.8f)
 						Tegel*=0.3f;
 					if (Tegel > .4f*10)
 						Tegel = .4f*10;
@@ -2270,7 +2270,7 @@ public class PlayerScript : MonoBehaviour
 				// Uphill landings cost speed, never dropping below 1.
 				if (AngleModeller < -10)
 				{
-					float Pow = Mathf.Clamp(AngleModeller, 10, 40);
+					float Pow = Mathf.Clamp(-AngleModeller, 10, 40);
 					float Timer = Pow*0.3f*Tim*1.5f;
 					Timer *= 2;
 					Speed -= Timer;
@@ -3976,7 +3976,7 @@ public class PlayerScript : MonoBehaviour
 			if (Manual == 2)
 				GUI.DrawTexture(new Rect(_ScreenWidth* GUIPositions[9].x,_ScreenHeight* GUIPositions[9].y,_ScreenWidth* GUISizes[9].x,_ScreenWidth* GUISizes[9].y*0.5f), SelectText);
 			if (Manual == 1)
-				GUI.DrawTexture(new Rect(_ScreenWidth* GUIPositions[9].x,_ScreenHeight* GUIPositions[9].y+_ScreenWidth*GUISizes[9].x*0.5f,_ScreenWidth* GUISizes[9].x,_ScreenWidth* GUISizes[9].y*0.5f), SelectText);
+				GUI.DrawTexture(new Rect(_ScreenWidth* GUIPositions[9].x,_ScreenHeight* GUIPositions[9].y+_ScreenWidth*GUISizes[9].y*0.5f,_ScreenWidth* GUISizes[9].x,_ScreenWidth* GUISizes[9].y*0.5f), SelectText);
 				
 				
 			

@@ -67,14 +67,16 @@ public class SmallScriptsTests
 	}
 
 	[Fact]
-	public void DropInTurnsTheRootOfWhatEntersToFaceStraightDown()
+	public void DropInTurnsTheRootOfWhatEntersToFaceStraightDownWithItsTopAlongWorldForward()
 	{
 		Engine.Reset();
 		var rider = new GameObject("Player");
+		rider.transform.position = new Vector3(10, 1, 0);
 		var wheel = new GameObject("Wheel");
 		wheel.transform.parent = rider.transform;
 		new GameObject("DropIn").AddComponent<DropInScript>().OnTriggerEnter(wheel.AddComponent<SphereCollider>());
 		Assert.True(rider.transform.forward == Vector3.down);
 		Assert.True(wheel.transform.forward == Vector3.down);
+		Assert.True(rider.transform.up == Vector3.forward);
 	}
 }
