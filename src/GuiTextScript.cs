@@ -42,18 +42,16 @@ public class GuiTextScript : MonoBehaviour
         {
             if (alpha > 0)
             {
-                float _1Base = _transform.position.y + scroll * Time.deltaTime;
-                Vector3 _2Base = _transform.position;
-                  _2Base.y = _1Base;
-                  _transform.position = _2Base;
+                Vector3 position = _transform.position;
+                position.y += scroll * Time.deltaTime;
+                _transform.position = position;
 
                 // Alpha drops by 1 over duration seconds, so with 1.5 the text rises 0.075 units
                 // before it is destroyed.
                 alpha -= Time.deltaTime / duration;
-                float _3Base = alpha;
-                Color _Base = GetComponent<GUIText>().material.color;
-                  _Base.a = _3Base;
-                  GetComponent<GUIText>().material.color = _Base;
+                Color color = GetComponent<GUIText>().material.color;
+                color.a = alpha;
+                GetComponent<GUIText>().material.color = color;
             }
             else
             {
@@ -87,10 +85,9 @@ public class GuiTextScript : MonoBehaviour
                     // Alpha falls by 3 per second independently of size, so it can reach zero
                     // before the size check destroys the object.
                     alpha -= Time.deltaTime * 3;
-                    float _5Base = alpha;
-                    Color _4Base = GetComponent<GUIText>().material.color;
-                      _4Base.a = _5Base;
-                      GetComponent<GUIText>().material.color = _4Base;
+                    Color color = GetComponent<GUIText>().material.color;
+                    color.a = alpha;
+                    GetComponent<GUIText>().material.color = color;
                 }
             }
         }
