@@ -201,7 +201,7 @@ public class PlayerScript : MonoBehaviour
 	int WallRideSide; //1 = right side, -1 = left side
 
 	public virtual IEnumerator Start (){
-		Anim = (Animator)Model.GetComponent(typeof(Animator));
+		Anim = Model.GetComponent<Animator>();
 		FirstPerson = PlayerPrefs.GetInt("IsCamFirstPerson")>0;
 		_ScreenWidth = Screen.width;
 		_ScreenHeight = Screen.height;
@@ -214,7 +214,7 @@ public class PlayerScript : MonoBehaviour
 		// 0.
 		for (int i=0; i<TrickStateNames.Length; i++)
 			TrickStates[i] = Animator.StringToHash("Base Layer." + TrickStateNames[i]); //Sets the normal trick state numbers
-		Sounds = (SoundScript)_transform.Find("Sounds").GetComponent(typeof(SoundScript));
+		Sounds = _transform.Find("Sounds").GetComponent<SoundScript>();
 		//Set center of mass
 		_rigidbody.centerOfMass = CenterOfMass;
 		MenToMap = GameObject.Find("MenuToMapPfb(Clone)").transform;
@@ -262,14 +262,14 @@ public class PlayerScript : MonoBehaviour
 			go.transform.rotation = _transform.rotation;
 			float tmpfloat = PlayerPrefs.GetFloat("CamTargetX");
 			go.transform.position += _transform.right * tmpfloat;
-			((SmoothFollow)MainCam.GetComponent(typeof(SmoothFollow))).target = go.transform;
+			MainCam.GetComponent<SmoothFollow>().target = go.transform;
 			tmpfloat = PlayerPrefs.GetFloat("CamDistance");
-			((SmoothFollow)MainCam.GetComponent(typeof(SmoothFollow))).distance = tmpfloat;
+			MainCam.GetComponent<SmoothFollow>().distance = tmpfloat;
 			tmpfloat = PlayerPrefs.GetFloat("CamHeight");
-			((SmoothFollow)MainCam.GetComponent(typeof(SmoothFollow))).height = tmpfloat;
+			MainCam.GetComponent<SmoothFollow>().height = tmpfloat;
 			tmpfloat = PlayerPrefs.GetFloat("CamDamping");
-			((SmoothFollow)MainCam.GetComponent(typeof(SmoothFollow))).heightDamping = tmpfloat;
-			((SmoothFollow)MainCam.GetComponent(typeof(SmoothFollow))).rotationDamping = tmpfloat;
+			MainCam.GetComponent<SmoothFollow>().heightDamping = tmpfloat;
+			MainCam.GetComponent<SmoothFollow>().rotationDamping = tmpfloat;
 		}
 		
 		GetExtraSkills();
@@ -283,7 +283,7 @@ public class PlayerScript : MonoBehaviour
 	public virtual void FirstPersonCamSetup(){ //Setup camera for first person view.
 		// While falling, the camera is set after the ragdoll wait instead.
 		if (Falling) return; //If falling, the camera gets setup after the waitforseconds
-		((SmoothFollow)MainCam.GetComponent(typeof(SmoothFollow))).enabled=false;
+		MainCam.GetComponent<SmoothFollow>().enabled=false;
 		MainCam.position = EyeTransform.position;
 		MainCam.parent = EyeTransform;
 		SetCamFirstPerson();
@@ -362,8 +362,8 @@ public class PlayerScript : MonoBehaviour
 				RagRootComps[i].GetComponent<Rigidbody>().AddForce(_transform.forward*200*Speed);
 			if (RagRootComps[i].GetComponent(typeof(CharacterJoint)))
 			{
-				((CharacterJoint)RagRootComps[i].GetComponent(typeof(CharacterJoint))).enablePreprocessing=false;
-				((CharacterJoint)RagRootComps[i].GetComponent(typeof(CharacterJoint))).enableProjection=true;
+				RagRootComps[i].GetComponent<CharacterJoint>().enablePreprocessing=false;
+				RagRootComps[i].GetComponent<CharacterJoint>().enableProjection=true;
 			}
 		}
 		RagTrans.Find("rig/Bike").GetComponent<Rigidbody>().AddForce(_transform.forward*250*Speed);
@@ -416,7 +416,7 @@ public class PlayerScript : MonoBehaviour
 		Speed = 0;
 		if (rag)
 		{
-			((MenuToMap)MenToMap.GetComponent(typeof(MenuToMap))).Fallen();
+			MenToMap.GetComponent<MenuToMap>().Fallen();
 			// After a ragdoll, the rider comes back after 1.5 s. The ragdoll is found by its clone
 			// name.
 			yield return new WaitForSeconds(1.5f);
@@ -518,15 +518,15 @@ public class PlayerScript : MonoBehaviour
 		Target.y = from.position.y;
 		Vector3 EdgePos = from.position;
 		//If vertical, hit by collider corner
-		EdgePos += from.right *-1* ((BoxCollider)from.GetComponent(typeof(BoxCollider))).size.x/2;
+		EdgePos += from.right *-1* from.GetComponent<BoxCollider>().size.x/2;
 		
 		float HalfDist = Vector3.Distance(Target, EdgePos);
 		Vector3 NewTarget = EdgePos + from.right * HalfDist;
-		if (((CopingScript)from.GetComponent(typeof(CopingScript))).AmICorner)
+		if (from.GetComponent<CopingScript>().AmICorner)
 			NewTarget+=from.forward *0.1f;
 		// Lift onto the coping top so the bike sits on it.
 		NewTarget.y += 0.65f;
-		_transform.LookAt(_transform.position + from.right * (float)Direction, Vector3.up);
+		_transform.LookAt(_transform.position + from.right * Direction, Vector3.up);
 		if ((Model.localEulerAngles.y > 90 && Model.localEulerAngles.y < 270) || (Model.localEulerAngles.y < -90 && Model.localEulerAngles.y > -270))
 			Model.localEulerAngles=new Vector3(0,180,0);
 		else
@@ -545,7 +545,7 @@ public class PlayerScript : MonoBehaviour
 		}
 		LockWantedPos=NewTarget;
 		LockForMove=1;
-		float ZZ = ((BoxCollider)from.GetComponent(typeof(BoxCollider))).size.x;
+		float ZZ = from.GetComponent<BoxCollider>().size.x;
 		SlideDist = ZZ*0.5f;
 		SlidePos = from.position;
 		SlideDist += 1.5f;
@@ -643,7 +643,7 @@ public class PlayerScript : MonoBehaviour
 			_rigidbody.isKinematic=true;
 			Anim.SetBool ("Fly",true);
 			
-			float CornerAngle = ((CopingScript)from.GetComponent(typeof(CopingScript))).CornerAngle;
+			float CornerAngle = from.GetComponent<CopingScript>().CornerAngle;
 			
 			if (CornerAngle > 0)
 			{
@@ -1733,7 +1733,7 @@ public class PlayerScript : MonoBehaviour
 				{
 					float dist = Vector3.Distance(_transform.position,Sliding.position);
 					// Arriving far past the rail box on both axes ends the slide.
-					if (dist > ((BoxCollider)Sliding.GetComponent(typeof(BoxCollider))).size.z + 1 && dist > ((BoxCollider)Sliding.GetComponent(typeof(BoxCollider))).size.x + 1)
+					if (dist > Sliding.GetComponent<BoxCollider>().size.z + 1 && dist > Sliding.GetComponent<BoxCollider>().size.x + 1)
 						StopSlide(Sliding);
 				}
 			}
@@ -1765,7 +1765,7 @@ public class PlayerScript : MonoBehaviour
 		 Transform Lala = ((GameObject)Instantiate(ptsPrefab, Pos, Quaternion.identity)).transform;
 		Lala.GetComponent<GUIText>().fontSize = (int)(_ScreenWidth*0.04f);
 		Lala.GetComponent<GUIText>().text = "Transition";
-		((GuiTextScript)Lala.GetComponent(typeof(GuiTextScript))).StartMoving();
+		Lala.GetComponent<GuiTextScript>().StartMoving();
 	}
 	
 	public virtual void HandleSound(){
@@ -2402,7 +2402,7 @@ public class PlayerScript : MonoBehaviour
 		float FlippedErine=FlippedThisJump;
 		if (FlippedErine < 0)
 			FlippedErine *= -1;
-		StartCoroutine(((MenuToMap)MenToMap.GetComponent(typeof(MenuToMap))).ChallengeTry(ChallengeManualedFor, ChallengeSlidedFor, FlippedErine, ChallengeGrabbedFor, LastTrickPoints));
+		StartCoroutine(MenToMap.GetComponent<MenuToMap>().ChallengeTry(ChallengeManualedFor, ChallengeSlidedFor, FlippedErine, ChallengeGrabbedFor, LastTrickPoints));
 		ChallengeReset();
 	}
 	
@@ -2473,7 +2473,7 @@ public class PlayerScript : MonoBehaviour
 				PointsLabelUpdate();
 			}
 			LastTrickPoints = TrickPointsThisFly;
-			((MenuToMap)MenToMap.GetComponent(typeof(MenuToMap))).AddPoints(TrickPointsThisFly, TricksInLine);
+			MenToMap.GetComponent<MenuToMap>().AddPoints(TrickPointsThisFly, TricksInLine);
 			ReleasePoints(Color.green);
 		}
 		else
@@ -2516,7 +2516,7 @@ public class PlayerScript : MonoBehaviour
 		if (!PointsLabel)
 			return;
 		PointsLabel.GetComponent<GUIText>().color=col;
-		((GuiTextScript)PointsLabel.GetComponent(typeof(GuiTextScript))).StartMoving();
+		PointsLabel.GetComponent<GuiTextScript>().StartMoving();
 		PointsLabel = null;
 		TrickPointsThisFly = 0;
 		
@@ -2883,7 +2883,7 @@ public class PlayerScript : MonoBehaviour
 			DoneTricksCount=0;
 		if (NotDone)
 		{
-			if (((MenuToMap)MenToMap.GetComponent(typeof(MenuToMap))).GameMode == 0)
+			if (MenToMap.GetComponent<MenuToMap>().GameMode == 0)
 			{
 				ResetVariety();
 				SpawnTrickName("Variety");
@@ -3160,7 +3160,7 @@ public class PlayerScript : MonoBehaviour
 		_transform.position += _transform.up*1.5f;
 		_transform.position += _transform.forward * 0.5f;
 		
-		CopingScript CopeScript = (CopingScript)Sliding.GetComponent(typeof(CopingScript));
+		CopingScript CopeScript = Sliding.GetComponent<CopingScript>();
 		
 		BalanceMeter.gameObject.SetActive(false);
 		
@@ -3263,8 +3263,8 @@ public class PlayerScript : MonoBehaviour
 		GroundLastFrame = false;
 		Sliding = trans;
 		_rigidbody.isKinematic=true;
-		float zValue = ((BoxCollider)trans.GetComponent(typeof(BoxCollider))).size.z;
-		float xValue = ((BoxCollider)trans.GetComponent(typeof(BoxCollider))).size.x;
+		float zValue = trans.GetComponent<BoxCollider>().size.z;
+		float xValue = trans.GetComponent<BoxCollider>().size.x;
 		if (xValue > zValue)
 			zValue = xValue;
 		SlideDist = zValue * 0.5f;
@@ -3734,7 +3734,7 @@ public class PlayerScript : MonoBehaviour
 			Lala.GetComponent<GUIText>().fontSize = (int)(_ScreenWidth*0.04f);
 			Lala.GetComponent<GUIText>().text = trickname;
 			Lala.GetComponent<GUIText>().color = Color.green;
-			((GuiTextScript)Lala.GetComponent(typeof(GuiTextScript))).SizeUp();
+			Lala.GetComponent<GuiTextScript>().SizeUp();
 		}
 		else if (trickname.Equals("Sketchy"))
 		{
@@ -3746,7 +3746,7 @@ public class PlayerScript : MonoBehaviour
 			Lala.GetComponent<GUIText>().fontSize = (int)(_ScreenWidth*0.04f);
 			Lala.GetComponent<GUIText>().text = trickname;
 			Lala.GetComponent<GUIText>().color = Color.red;
-			((GuiTextScript)Lala.GetComponent(typeof(GuiTextScript))).SizeUp();
+			Lala.GetComponent<GuiTextScript>().SizeUp();
 		}
 		else if (trickname.Equals("Perfect"))
 		{
@@ -3758,7 +3758,7 @@ public class PlayerScript : MonoBehaviour
 			Lala.GetComponent<GUIText>().fontSize = (int)(_ScreenWidth*0.04f);
 			Lala.GetComponent<GUIText>().text = trickname;
 			Lala.GetComponent<GUIText>().color = Color.green;
-			((GuiTextScript)Lala.GetComponent(typeof(GuiTextScript))).SizeUp();
+			Lala.GetComponent<GuiTextScript>().SizeUp();
 		}
 		else
 		{
@@ -3846,9 +3846,9 @@ public class PlayerScript : MonoBehaviour
 		if (CurrentPtsPrefab == null)
 			return;
 		// In game mode 1 the finished name is reported before the label floats away.
-		if (((MenuToMap)MenToMap.GetComponent(typeof(MenuToMap))).GameMode == 1)
-			((MenuToMap)MenToMap.GetComponent(typeof(MenuToMap))).TrickNameReleased(CurrentPtsPrefab.GetComponent<GUIText>().text);
-		((GuiTextScript)CurrentPtsPrefab.GetComponent(typeof(GuiTextScript))).StartMoving();
+		if (MenToMap.GetComponent<MenuToMap>().GameMode == 1)
+			MenToMap.GetComponent<MenuToMap>().TrickNameReleased(CurrentPtsPrefab.GetComponent<GUIText>().text);
+		CurrentPtsPrefab.GetComponent<GuiTextScript>().StartMoving();
 		CurrentPtsPrefab=null;
 		// Clearing FlippedTmp makes the next label show its spin from zero again.
 		FlippedTmp=0;
