@@ -245,7 +245,6 @@ public class PlayerScript : MonoBehaviour
 					tmptrans.SetActive(false);
 					UnHoodedShirts[0].SetActive(true);
 				}
-			tmptrans = null;
 			tmptrans = Model.Find("Chest-NewHoodie").gameObject;
 			if (tmptrans)
 				if (tmptrans.active)
@@ -312,8 +311,7 @@ public class PlayerScript : MonoBehaviour
 	}
 	
 	public virtual void GetExtraSkills(){
-		int te;
-		te = PlayerPrefs.GetInt("Skills0");
+		int te = PlayerPrefs.GetInt("Skills0");
 		// JumpPower starts at 290 and gains 10 per level. Level 5 gives 340.
 		JumpPower = (290 + (te*10));
 		
@@ -476,9 +474,7 @@ public class PlayerScript : MonoBehaviour
 		//Get angle to rail
 		if (!fromramp)
 		{
-			Vector3 tmp;
-
-			tmp = from.right;
+			Vector3 tmp = from.right;
 			if (Direction == -1)
 				tmp = from.right*-1;
 			
@@ -545,8 +541,7 @@ public class PlayerScript : MonoBehaviour
 		}
 		LockWantedPos=NewTarget;
 		LockForMove=1;
-		float ZZ = from.GetComponent<BoxCollider>().size.x;
-		SlideDist = ZZ*0.5f;
+		SlideDist = from.GetComponent<BoxCollider>().size.x*0.5f;
 		SlidePos = from.position;
 		SlideDist += 1.5f;
 	}
@@ -575,15 +570,11 @@ public class PlayerScript : MonoBehaviour
 		Manual=0;
 		Anim.SetInteger("Manual",0);
 		
-		float xZ;
-		
-		xZ = default(float);
-		
 		// First the bike's up is turned to the ramp's forward, so the bike lies flat against the
 		// vert.
 		_transform.rotation = Quaternion.FromToRotation(_transform.up, from.forward) * _transform.rotation;
 		
-		xZ = Vector3.Angle(from.up, _transform.forward); //If 90 degrees, the player is perpendicular to the vert ramp, we need to fix this so the player rides the ramp.
+		float xZ = Vector3.Angle(from.up, _transform.forward); //If 90 degrees, the player is perpendicular to the vert ramp, we need to fix this so the player rides the ramp.
 		
 		Transform GoTurnhelp = new GameObject().transform;
 		GoTurnhelp.position = _transform.position;
@@ -1343,15 +1334,13 @@ public class PlayerScript : MonoBehaviour
 				LockWantedRot+=180;
 				if (LockWantedRot > 360)
 					LockWantedRot-=360;
-				float tmp = 0.1f;
 				// Right after a stance switch on a rail, the bike's rail collider is shrunk and
 				// shifted back for 0.2 s, then ResetBikeRail restores size 1 and centre 0.2.
 				Vector3 hm = _transform.Find("BikeRail").GetComponent<BoxCollider>().size;
-				hm.z = tmp;
+				hm.z = 0.1f;
 				_transform.Find("BikeRail").GetComponent<BoxCollider>().size=hm;
-				float tmpp = -0.65f;
 				hm = _transform.Find("BikeRail").GetComponent<BoxCollider>().center;
-				hm.z = tmpp;
+				hm.z = -0.65f;
 				_transform.Find("BikeRail").GetComponent<BoxCollider>().center=hm;
 				Invoke("ResetBikeRail", 0.2f);
 			}
@@ -1493,13 +1482,11 @@ public class PlayerScript : MonoBehaviour
 	
 	public virtual void ResetBikeRail()
 	{
-		float tmp = 1;
 		Vector3 hm = _transform.Find("BikeRail").GetComponent<BoxCollider>().size;
-		hm.z = tmp;
+		hm.z = 1;
 		_transform.Find("BikeRail").GetComponent<BoxCollider>().size=hm;
-		float tmpp = 0.2f;
 		hm = _transform.Find("BikeRail").GetComponent<BoxCollider>().center;
-		hm.z = tmpp;
+		hm.z = 0.2f;
 		_transform.Find("BikeRail").GetComponent<BoxCollider>().center=hm;
 	}
 	
@@ -1510,16 +1497,12 @@ public class PlayerScript : MonoBehaviour
 			ReturnQuat = Model.rotation;
 		else
 		{
-			Quaternion SaveModRot;
-			
-			SaveModRot = default(Quaternion);
 			
 			// The model reading is taken as if the flip were undone: the salto pivot is rotated
 			// back, read and restored. Rails then get the model yaw without the pitch of the flip.
 			SaltoObj.Rotate(Vector3.right * SaltoRotated * SaltoDir * -1);
-			SaveModRot = Model.rotation;
+			ReturnQuat = Model.rotation;
 			SaltoObj.Rotate(Vector3.right * SaltoRotated * SaltoDir);
-			ReturnQuat = SaveModRot;
 		}
 		return ReturnQuat;
 	}
@@ -1585,7 +1568,6 @@ public class PlayerScript : MonoBehaviour
 		BalanceSpeed = Mathf.Clamp(BalanceSpeed, 0.4f, SkillsBalance);
 		
 		float tmp;
-		tmp = default(float);
 		
 		if (Sliding)
 			tmp = HorInp; //If sliding, check horinp
@@ -1684,8 +1666,7 @@ public class PlayerScript : MonoBehaviour
 		if (LockForMove != 2 && M != MW)
 		{
 			float MoveTowardsTurnSpeed;
-			float Diff;
-			Diff = Model.localEulerAngles.y - LockWantedRot;
+			float Diff = Model.localEulerAngles.y - LockWantedRot;
 			if (Diff < 0)
 				Diff*=-1;
 			MoveTowardsTurnSpeed = Time.deltaTime*300;
@@ -2080,7 +2061,6 @@ public class PlayerScript : MonoBehaviour
 					Pos+=_transform.forward*0.4f;
 					
 					RaycastHit FirstHit;
-					FirstHit = default(RaycastHit);
 					
 					if (Physics.Raycast(Pos, _transform.right *WallRideSide, out FirstHit, 0.95f, GroundMask))
 					{
@@ -2415,7 +2395,6 @@ public class PlayerScript : MonoBehaviour
 	
 	public virtual void AllignWithGround(){ //Align bike slightly with the ground
 		RaycastHit Hit;
-		Hit = default(RaycastHit);
 		Vector3 Ray1 = _transform.position + Vector3.up;
 		
 		Ray ray = new Ray(Ray1, Vector3.down);
@@ -2425,7 +2404,6 @@ public class PlayerScript : MonoBehaviour
 	
 	public virtual void SuperAllignWithGround(){
 		RaycastHit Hit;
-		Hit = default(RaycastHit);
 		// The bike is snapped to 1.2 above the hit, measured from ahead of its centre.
 		Vector3 Ray1 = _transform.position + transform.up*0.5f;
 		Ray1 += _transform.forward * 0.4f;
@@ -2896,7 +2874,6 @@ public class PlayerScript : MonoBehaviour
 		Vector3 centerRay = _transform.position;
 		centerRay += _transform.forward*0.4f;
 		RaycastHit Hit;
-		Hit = default(RaycastHit);
 		if (Physics.Raycast(centerRay, -_transform.up, out Hit, 0.85f, GroundMask))
 		{
 			Quaternion Store = Quaternion.FromToRotation(_transform.up, Hit.normal) * _transform.rotation;
@@ -2907,9 +2884,8 @@ public class PlayerScript : MonoBehaviour
 			// When between 0.679 and 0.85, it still counts as grounded and is left as is.
 			if (Hit.distance < 0.679f)
 			{
-				float ify = _transform.position.y + (0.679f-Hit.distance);
 				Vector3 V3Mem = _transform.position;
-				V3Mem.y = ify;
+				V3Mem.y += 0.679f-Hit.distance;
 				_transform.position = V3Mem;
 			}
 			return true;
@@ -2926,9 +2902,8 @@ public class PlayerScript : MonoBehaviour
 				_transform.rotation = Quaternion.RotateTowards(_transform.rotation, Store, Time.deltaTime*30);
 				if (Hit.distance < 0.679f)
 				{
-					float ify = _transform.position.y + (0.679f-Hit.distance);
 					Vector3 V3Mem = _transform.position;
-					V3Mem.y = ify;
+					V3Mem.y += 0.679f-Hit.distance;
 					_transform.position = V3Mem;
 				}
 				return true;
@@ -2940,7 +2915,6 @@ public class PlayerScript : MonoBehaviour
 	
 	public virtual bool IsSlopeVert(){ //True if no slope ahead
 		RaycastHit Hit;
-		Hit = default(RaycastHit);
 		Vector3 Start = SlopeObj.position + SlopeObj.right * SlopeOffset;
 		
 		// The side offset swaps every call. IsSlope and IsSlopeVert share it, so successive
@@ -2949,19 +2923,12 @@ public class PlayerScript : MonoBehaviour
 			SlopeOffset = -0.2f;
 		else
 			SlopeOffset = 0.2f;
-		int result;
-		if (Physics.Raycast(Start, _transform.forward, out Hit, 1.5f, GroundMask))
-			result = 0; //Slope ahead
-		else
-			result = 1; //No slope.
-		
-		return result != 0;
+		return !Physics.Raycast(Start, _transform.forward, out Hit, 1.5f, GroundMask); //A hit is a slope ahead
 	}
 	
 	public virtual bool IsSlope(){ //True if the way ahead can be ridden
 		
 		RaycastHit Hit;
-		Hit = default(RaycastHit);
 		Vector3 Start = SlopeObj.position + SlopeObj.right * SlopeOffset;
 		Start += _transform.up * -0.2f;
 		
@@ -2998,8 +2965,7 @@ public class PlayerScript : MonoBehaviour
 				return true;
 			}
 			
-			Vector3 fwd;
-			fwd = Hit.normal;
+			Vector3 fwd = Hit.normal;
 			fwd.y = 0;
 			fwd = fwd.normalized;
 			
@@ -3048,7 +3014,6 @@ public class PlayerScript : MonoBehaviour
 					Vector3 Pos = _transform.position;
 					Pos+=_transform.forward*0.4f;
 					RaycastHit FirstHit;
-					FirstHit = default(RaycastHit);
 					if (Physics.Raycast(Pos, _transform.right *WallRideSide, out FirstHit, 1.2f, GroundMask))
 					{
 						if (FirstHit.distance > 0.65f)
