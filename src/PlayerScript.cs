@@ -12,7 +12,7 @@ public class PlayerScript : MonoBehaviour
 {
 	static float Acceleration = 15;
 	static float Handling = 100;
-	static float Break = 50;
+	static float Brake = 50;
 	static float RetOpILuftFart = 2;
 	public bool OnPC = true;
 	private float JumpPower = 250;
@@ -311,26 +311,26 @@ public class PlayerScript : MonoBehaviour
 	}
 	
 	public virtual void GetExtraSkills(){
-		int te = PlayerPrefs.GetInt("Skills0");
+		int Level = PlayerPrefs.GetInt("Skills0");
 		// JumpPower starts at 290 and gains 10 per level. Level 5 gives 340.
-		JumpPower = (290 + (te*10));
+		JumpPower = (290 + (Level*10));
 		
-		te = PlayerPrefs.GetInt("Skills1");
-		SkillsVertAir = 3 - te*0.11f;
+		Level = PlayerPrefs.GetInt("Skills1");
+		SkillsVertAir = 3 - Level*0.11f;
 		
-		te = PlayerPrefs.GetInt("Skills2");
-		SpinSpeed = 300 + te*15;
+		Level = PlayerPrefs.GetInt("Skills2");
+		SpinSpeed = 300 + Level*15;
 		
-		te = PlayerPrefs.GetInt("Skills3");
+		Level = PlayerPrefs.GetInt("Skills3");
 		// SkillsBalance is the upper limit of the balance meter's drift rate, so higher levels
 		// lower it.
-		SkillsBalance = 2.5f - te*0.15f;
-		te = PlayerPrefs.GetInt("Skills4");
-		TopSpeed = 18 + te*0.9f;
+		SkillsBalance = 2.5f - Level*0.15f;
+		Level = PlayerPrefs.GetInt("Skills4");
+		TopSpeed = 18 + Level*0.9f;
 		
 		
-		te = PlayerPrefs.GetInt("Skills5");
-		SaltoSpeed = 350 + te*20f;
+		Level = PlayerPrefs.GetInt("Skills5");
+		SaltoSpeed = 350 + Level*20f;
 	}
 	
 	public virtual void DoRagDoll(){
@@ -574,26 +574,26 @@ public class PlayerScript : MonoBehaviour
 		// vert.
 		_transform.rotation = Quaternion.FromToRotation(_transform.up, from.forward) * _transform.rotation;
 		
-		float xZ = Vector3.Angle(from.up, _transform.forward); //If 90 degrees, the player is perpendicular to the vert ramp, we need to fix this so the player rides the ramp.
+		float DriftAngle = Vector3.Angle(from.up, _transform.forward); //If 90 degrees, the player is perpendicular to the vert ramp, we need to fix this so the player rides the ramp.
 		
 		Transform GoTurnhelp = new GameObject().transform;
 		GoTurnhelp.position = _transform.position;
 		GoTurnhelp.rotation = from.rotation;
-		// Two test poses rotated by +xZ and -xZ. Whichever is closer to the real heading gives the
-		// sign of the drift.
-		GoTurnhelp.RotateAround(GoTurnhelp.position, from.forward, xZ);
+		// Two test poses rotated by +DriftAngle and -DriftAngle. Whichever is closer to the real
+		// heading gives the sign of the drift.
+		GoTurnhelp.RotateAround(GoTurnhelp.position, from.forward, DriftAngle);
 		Vector3 GoTurnPlus = _transform.position + GoTurnhelp.up * 3;
 		GoTurnhelp.rotation = from.rotation;
-		GoTurnhelp.RotateAround(GoTurnhelp.position, from.forward, -xZ);
+		GoTurnhelp.RotateAround(GoTurnhelp.position, from.forward, -DriftAngle);
 		Vector3 GoTurnMinus = _transform.position + GoTurnhelp.up * 3;
 		
-		Vector3 nya = _transform.position + _transform.forward * 3;
-		float disntaer = Vector3.Distance(nya, GoTurnPlus);
-		float distapper = Vector3.Distance(nya, GoTurnMinus);
+		Vector3 AheadPoint = _transform.position + _transform.forward * 3;
+		float DistToPlus = Vector3.Distance(AheadPoint, GoTurnPlus);
+		float DistToMinus = Vector3.Distance(AheadPoint, GoTurnMinus);
 		float Correcter = 1;
-		if (disntaer <= distapper)
+		if (DistToPlus <= DistToMinus)
 		{
-			xZ = -xZ;
+			DriftAngle = -DriftAngle;
 			Correcter = -1;
 		}
 		
@@ -601,15 +601,15 @@ public class PlayerScript : MonoBehaviour
 	
 		// More than 40 degrees off the fall line counts as riding along the coping. This goes to
 		// VertSlide instead of a vert air.
-		if (xZ > 40)
+		if (DriftAngle > 40)
 		{
 			Destroy(GoTurnhelp.gameObject);
-			VertSlide(from, true, xZ);
+			VertSlide(from, true, DriftAngle);
 		}
-		else if (xZ < -40)
+		else if (DriftAngle < -40)
 		{
 			Destroy(GoTurnhelp.gameObject);
-			VertSlide(from, true, xZ);
+			VertSlide(from, true, DriftAngle);
 		}
 		else
 		{
@@ -887,8 +887,8 @@ public class PlayerScript : MonoBehaviour
 				
 				// Launch strength grows with speed and jump power. At Speed 10 and JumpPower 300:
 				// 7 + 4 * 0.6 = 9.4.
-				float Lala = 7 + (Speed/2.5f) * (0.2f*JumpPower/100);
-				_rigidbody.AddForce(Vector3.up * _rigidbody.mass * 30 * Lala);
+				float LaunchPower = 7 + (Speed/2.5f) * (0.2f*JumpPower/100);
+				_rigidbody.AddForce(Vector3.up * _rigidbody.mass * 30 * LaunchPower);
 			}
 			else
 			{
@@ -1087,15 +1087,15 @@ public class PlayerScript : MonoBehaviour
 	}
 	
 	public virtual void FlipHorAndFlipVer () {
-		float spip = FlippedThisJump/180;
-		if (spip < 0)
-			spip *= -1;
-		if (spip > 5)
-			spip=5;
+		float HalfTurns = FlippedThisJump/180;
+		if (HalfTurns < 0)
+			HalfTurns *= -1;
+		if (HalfTurns > 5)
+			HalfTurns=5;
 		// Spin speeds up the more you have already turned, capped at 5 half turns. 540 degrees
-		// gives spip 3 and a factor of 1.375; 900 degrees or more gives 1.625.
-		float XX = 1 + spip*0.125f;
-		float Turn1 = Time.deltaTime * HorInp * SpinSpeed * XX;
+		// gives HalfTurns 3 and a factor of 1.375; 900 degrees or more gives 1.625.
+		float SpinBoost = 1 + HalfTurns*0.125f;
+		float Turn1 = Time.deltaTime * HorInp * SpinSpeed * SpinBoost;
 		
 		if (VertPoint != Vector3.zero)
 		{
@@ -1138,21 +1138,21 @@ public class PlayerScript : MonoBehaviour
 		}
 		else
 		{
-			float PrevTmp = FlippedThisJump;
-			if (PrevTmp < 0)
-				PrevTmp *= -1;
-			int PrevTmp2 = 0, K1=0;
-			// Counts half turns, rounding to the nearest 180. For 280 degrees: K1=180 gives
-			// 280>=90, count 1; K1=360 gives 280>=270, count 2; the loop then stops. So 280
+			float AbsFlipped = FlippedThisJump;
+			if (AbsFlipped < 0)
+				AbsFlipped *= -1;
+			int HalfTurnCount = 0, Multiple=0;
+			// Counts half turns, rounding to the nearest 180. For 280 degrees: Multiple=180 gives
+			// 280>=90, count 1; Multiple=360 gives 280>=270, count 2; the loop then stops. So 280
 			// already counts as a 360. Each count above FlippedTmp pays 100 points, once per half
 			// turn.
-			while (K1 <= PrevTmp)
+			while (Multiple <= AbsFlipped)
 			{
-				K1+=180;
-				if (PrevTmp >= K1-90)
-					PrevTmp2++;
+				Multiple+=180;
+				if (AbsFlipped >= Multiple-90)
+					HalfTurnCount++;
 			}
-			if (PrevTmp2 > FlippedTmp) //If you've done another 180 degrees, get more points
+			if (HalfTurnCount > FlippedTmp) //If you've done another 180 degrees, get more points
 			{
 				FlippedTmp+=1;
 				TrickPointsThisFly += 100;
@@ -1179,7 +1179,7 @@ public class PlayerScript : MonoBehaviour
 		SpeedFinder *= 0.04f;
 		if (SpeedFinder < 0)
 			SpeedFinder = 0;
-		bool Breaking=false;
+		bool Braking=false;
 		if (Manual == 0)
 		{
 			if (VerInp > 0 && Speed >= 0)
@@ -1194,9 +1194,9 @@ public class PlayerScript : MonoBehaviour
 				
 			if (VerInp < 0)
 			{ //Initial breaking forwards, and force back
-				Breaking=true;
+				Braking=true;
 				if (Speed >= 0)
-					Speed -= (-VerInp)*Time.deltaTime * Break;
+					Speed -= (-VerInp)*Time.deltaTime * Brake;
 			}
 		}
 		else
@@ -1211,7 +1211,7 @@ public class PlayerScript : MonoBehaviour
 		if (Speed < 0.1f)
 			Speed=0.01f;
 		// Braking skips slope gain and the overspeed decay for this frame.
-		if (Breaking)
+		if (Braking)
 			return;
 		SpeedFromAngle();
 		// Above top speed the extra bleeds off in tiers: 0.7 per second, 2.7 beyond +10, 8.7
@@ -1510,20 +1510,20 @@ public class PlayerScript : MonoBehaviour
 	public virtual void MoveOnVert(){ //Move towards a position set with VertAir
 		if (!HitVertPoint)
 		{
-			float JJJ = Vector3.Distance(_transform.position, VertPoint);
-			float ZZZ = Time.deltaTime * JJJ*2.2f;
-			Vector3 XZX = VertPoint - _transform.position;
-			_transform.Translate(XZX.normalized*ZZZ, Space.World);
+			float Dist = Vector3.Distance(_transform.position, VertPoint);
+			float Step = Time.deltaTime * Dist*2.2f;
+			Vector3 Dir = VertPoint - _transform.position;
+			_transform.Translate(Dir.normalized*Step, Space.World);
 			
-			if (JJJ < 1)
+			if (Dist < 1)
 			{
 				HitVertPoint=true;
 				
 				// Looking at the landing point would also turn the salto child. Its rotation is
 				// kept so a flip in progress keeps going.
-				Quaternion LLL = SaltoObj.rotation;
+				Quaternion SaltoRot = SaltoObj.rotation;
 				_transform.LookAt(LandPoint, _transform.up);
-				SaltoObj.rotation = LLL;
+				SaltoObj.rotation = SaltoRot;
 			}
 		}
 		else if (!IsSlopeVert()) //If slope ahead, break off vert
@@ -1538,15 +1538,15 @@ public class PlayerScript : MonoBehaviour
 		}
 		else
 		{
-			float JJJ = Vector3.Distance(_transform.position, LandPoint);
-			float LalaDistance = Vector3.Distance(_transform.position, VertPoint);
+			float Dist = Vector3.Distance(_transform.position, LandPoint);
+			float DistFromVertPoint = Vector3.Distance(_transform.position, VertPoint);
 			// The second leg's speed comes from the distance to VertPoint. This starts near 1 and
 			// grows as the rider moves away, so the return speeds up.
-			float ZZZ = Time.deltaTime * LalaDistance*2.2f;
-			Vector3 XZX = LandPoint - _transform.position;
-			_transform.Translate(XZX.normalized*ZZZ, Space.World);
+			float Step = Time.deltaTime * DistFromVertPoint*2.2f;
+			Vector3 Dir = LandPoint - _transform.position;
+			_transform.Translate(Dir.normalized*Step, Space.World);
 			
-			if (JJJ < 1)
+			if (Dist < 1)
 			{
 				HitVertPoint=false;
 				VertPoint=Vector3.zero;
@@ -1656,7 +1656,7 @@ public class PlayerScript : MonoBehaviour
 		{
 			ReturnBool = true;
 		}
-		bool RotationElite = false;
+		bool RotationDone = false;
 		// Comparing whole degrees leaves room for float noise in the model yaw. LockWantedRot 360
 		// is treated as 0.
 		int M = (int)Model.localEulerAngles.y;
@@ -1690,10 +1690,10 @@ public class PlayerScript : MonoBehaviour
 		}
 		else
 		{
-			RotationElite=true;
+			RotationDone=true;
 		}
 		
-		if (RotationElite)
+		if (RotationDone)
 		{
 			if (ReturnBool)
 			{
@@ -1743,10 +1743,10 @@ public class PlayerScript : MonoBehaviour
 		TrannyTurn+=RotAngle;
 		
 		Vector3 Pos = new Vector3(0.6f, 0.4f, 0);
-		 Transform Lala = ((GameObject)Instantiate(ptsPrefab, Pos, Quaternion.identity)).transform;
-		Lala.GetComponent<GUIText>().fontSize = (int)(_ScreenWidth*0.04f);
-		Lala.GetComponent<GUIText>().text = "Transition";
-		Lala.GetComponent<GuiTextScript>().StartMoving();
+		 Transform Label = ((GameObject)Instantiate(ptsPrefab, Pos, Quaternion.identity)).transform;
+		Label.GetComponent<GUIText>().fontSize = (int)(_ScreenWidth*0.04f);
+		Label.GetComponent<GUIText>().text = "Transition";
+		Label.GetComponent<GuiTextScript>().StartMoving();
 	}
 	
 	public virtual void HandleSound(){
@@ -1773,12 +1773,12 @@ public class PlayerScript : MonoBehaviour
 		// after 25 s.
 		if (Time.time < 30)
 		{
-			GameObject GoUka = GameObject.Find("AdPfb");
-			if (GoUka)
-				GoUka.SendMessage("DestroySmartBanner");
+			GameObject Ad = GameObject.Find("AdPfb");
+			if (Ad)
+				Ad.SendMessage("DestroySmartBanner");
 			
-			if (Time.time > 25 && GoUka)
-				Destroy(GoUka);
+			if (Time.time > 25 && Ad)
+				Destroy(Ad);
 		}
 		
 		// A time scale of 0 pauses all riding logic.
@@ -1819,8 +1819,8 @@ public class PlayerScript : MonoBehaviour
 				Sounds.SlideSoundVol(HowFast);
 				
 				SlidePos.y = _transform.position.y;
-				float Distatnough = Vector3.Distance(_transform.position,SlidePos);
-				if (Distatnough > SlideDist)
+				float DistFromSlidePos = Vector3.Distance(_transform.position,SlidePos);
+				if (DistFromSlidePos > SlideDist)
 				{
 					ForceStopSlide();
 					return;
@@ -2142,9 +2142,9 @@ public class PlayerScript : MonoBehaviour
 		// back.
 		if (SaltoObj.right != _transform.right)
 		{
-			Quaternion Stor = Model.rotation;
+			Quaternion ModelRot = Model.rotation;
 			SaltoObj.localEulerAngles=Vector3.zero;
-			Model.rotation=Stor;
+			Model.rotation=ModelRot;
 		}
 		SaltoObj.localEulerAngles=Vector3.zero;
 		SaltoDir= 0;
@@ -2198,99 +2198,99 @@ public class PlayerScript : MonoBehaviour
 				
 				float M = Model.localEulerAngles.y;
 				
-				bool Communism = true;
+				bool Missed = true;
 				
-				float AngleModeller=_transform.localEulerAngles.x;
-				if (AngleModeller > 180)
-					AngleModeller -= 360;
-				float AngleModeller2=_transform.localEulerAngles.z;
-				if (AngleModeller2 > 180)
-					AngleModeller2 -= 360;
+				float Pitch=_transform.localEulerAngles.x;
+				if (Pitch > 180)
+					Pitch -= 360;
+				float Roll=_transform.localEulerAngles.z;
+				if (Roll > 180)
+					Roll -= 360;
 				// A strong roll on a surface that isn't a steep climb turns the heading a fifth of
 				// the roll toward level.
-				if (AngleModeller2 > 25 || AngleModeller2 < -25)
-					if (AngleModeller > -15)
-						_transform.Rotate(Vector3.up * AngleModeller2*-0.2f);//Correct y rotation
+				if (Roll > 25 || Roll < -25)
+					if (Pitch > -15)
+						_transform.Rotate(Vector3.up * Roll*-0.2f);//Correct y rotation
 				
-				// Anglet is saved before the slope bonus below changes AcceptAngle. It is restored
-				// after the window checks.
-				float Anglet = AcceptAngle;
+				// AcceptAngle is saved before the slope bonus below changes it. It is restored after the
+				// window checks.
+				float SavedAcceptAngle = AcceptAngle;
 				// Sloped landings get 20 to 30 extra degrees of window, except right after a vert.
-				if (AngleModeller > 10 || AngleModeller < -10)
+				if (Pitch > 10 || Pitch < -10)
 					if (Time.time > LastVertTime + 0.8f)
 			{
-					float Moddd = Mathf.Clamp(AngleModeller, 20, 30);
-					AcceptAngle += Moddd;
+					float SlopeBonus = Mathf.Clamp(Pitch, 20, 30);
+					AcceptAngle += SlopeBonus;
 				}
 					
 				// Airtime beyond 0.5 s, at least 0.1, doubled. 1.5 s of air gives 2.
-				float Tim = Time.time - InAirSince;
-				Tim -=0.5f;
-				if (Tim < 0.1f)
-					Tim = 0.1f;
-				Tim *= 2;
+				float AirTime = Time.time - InAirSince;
+				AirTime -=0.5f;
+				if (AirTime < 0.1f)
+					AirTime = 0.1f;
+				AirTime *= 2;
 				// Downhill landings add speed at most once per second. At 15 degrees and 1.5 s of
 				// air: 15 * 0.1 * 2 = 3. Soon after a vert this becomes 0.9. It is capped at 4 and
 				// halved twice as speed nears the top.
-				if (AngleModeller > 10 && Time.time > LastLandSpeedAdd + 1)
+				if (Pitch > 10 && Time.time > LastLandSpeedAdd + 1)
 				{
-					float CTA = Mathf.Clamp(AngleModeller, 10, 20);
-					float Tegel = CTA * 0.1f*Tim;
+					float DownSlope = Mathf.Clamp(Pitch, 10, 20);
+					float SpeedAdd = DownSlope * 0.1f*AirTime;
 					if (Time.time < LastVertTime + 0.8f)
-						Tegel*=0.3f;
-					if (Tegel > .4f*10)
-						Tegel = .4f*10;
+						SpeedAdd*=0.3f;
+					if (SpeedAdd > .4f*10)
+						SpeedAdd = .4f*10;
 					if (Speed > TopSpeed*0.5f)
-						Tegel*=0.5f;
+						SpeedAdd*=0.5f;
 					if (Speed > TopSpeed*0.75f)
-						Tegel*=0.5f;
-					Speed += Tegel;
+						SpeedAdd*=0.5f;
+					Speed += SpeedAdd;
 					LastLandSpeedAdd=Time.time;
 				}
 				// Uphill landings cost speed, never dropping below 1.
-				if (AngleModeller < -10)
+				if (Pitch < -10)
 				{
-					float Pow = Mathf.Clamp(-AngleModeller, 10, 40);
-					float Timer = Pow*0.3f*Tim*1.5f;
-					Timer *= 2;
-					Speed -= Timer;
+					float UpSlope = Mathf.Clamp(-Pitch, 10, 40);
+					float SpeedLoss = UpSlope*0.3f*AirTime*1.5f;
+					SpeedLoss *= 2;
+					Speed -= SpeedLoss;
 					if (Speed < 1)
 						Speed = 1;
 				}
 				
 				
 				// The landing window widens as the rider gets slower. At TopSpeed 18 and Speed 8
-				// it grows by 18, then is clamped to 45..89.5. AcceptAngle is put back from Anglet
-				// further down, so the widening only lasts for this landing.
-				float Hum= (TopSpeed - Speed)*1.8f;
+				// it grows by 18, then is clamped to 45..89.5. AcceptAngle is put back from
+				// SavedAcceptAngle further down, so the widening only lasts for this landing.
+				float SlowWidening= (TopSpeed - Speed)*1.8f;
 				
-				AcceptAngle+= Hum;
+				AcceptAngle+= SlowWidening;
 				AcceptAngle = Mathf.Clamp(AcceptAngle, 45, 89.5f);
 				
-				float MModel = M;
-				if (MModel < 0)
-					MModel*=-1;
-				if (MModel >= 180)
-					MModel = 360 - MModel;
-				if (MModel >= 90)
-					MModel = 180 - MModel;
-				// MModel folds the model yaw into 0..90 degrees away from forward or fakie.
+				float YawOff = M;
+				if (YawOff < 0)
+					YawOff*=-1;
+				if (YawOff >= 180)
+					YawOff = 360 - YawOff;
+				if (YawOff >= 90)
+					YawOff = 180 - YawOff;
+				// YawOff folds the model yaw into 0..90 degrees away from forward or fakie.
 				// Landing 30 degrees off keeps 70 percent of speed; landing square keeps all of
 				// it.
-				Speed = (Speed/100) * (100 - MModel);
-				float Hip = (AcceptAngle - MModel);
-				int TimesTmpToAdd=1;
+				Speed = (Speed/100) * (100 - YawOff);
+				float Margin = (AcceptAngle - YawOff);
+				int PerfLanding=1;
 				
 				// Forward landing window: yaw within AcceptAngle of 0 (or of 360). The body is
 				// turned to where the model points, so the model can return to 0.
 				if (M < AcceptAngle || M > 360-AcceptAngle)
 				{
-					Communism = false;
+					Missed = false;
 					Vector3 Eulers = _transform.eulerAngles;
 					Eulers.y += M;
 					_transform.eulerAngles = Eulers;
 					// Slow on a climb, the rider turns around instead of rolling backwards uphill.
-					if (Speed <= 6 && AngleModeller < -10)
+					if (Speed <= 6 && Pitch < -10)
 					{
 						_transform.forward = _transform.forward * -1;
 						Model.localEulerAngles = new Vector3(0, 180, 0);
@@ -2303,9 +2303,9 @@ public class PlayerScript : MonoBehaviour
 						RunningFakie=false;
 						Anim.SetBool("Switch",false);
 					}
-					// Hip is how far inside the window the landing was. Less than 20 degrees of
+					// Margin is how far inside the window the landing was. Less than 20 degrees of
 					// margin plays a sketchy animation and ends the line at the sketchy rate.
-					if (Hip < 20)
+					if (Margin < 20)
 					{
 						if (M > 180)
 							Anim.Play ("SketchyRight");
@@ -2317,14 +2317,14 @@ public class PlayerScript : MonoBehaviour
 					}
 				}
 				// Fakie landing window: yaw within AcceptAngle of 180. If neither window matched,
-				// Communism stays true and the rider falls.
+				// Missed stays true and the rider falls.
 				if (M < 180+AcceptAngle && M > 180-AcceptAngle)
 				{
 					Vector3 Eulers = _transform.eulerAngles;
 					Eulers.y += M+180;
 					_transform.eulerAngles = Eulers;
-					Communism = false;
-					if (Speed <= 6 && AngleModeller < -10)
+					Missed = false;
+					if (Speed <= 6 && Pitch < -10)
 					{
 						_transform.forward = _transform.forward * -1;
 						Model.localEulerAngles = Vector3.zero;
@@ -2337,7 +2337,7 @@ public class PlayerScript : MonoBehaviour
 						RunningFakie=true;
 						Anim.SetBool("Switch",true);
 					}
-					if (Hip < 20)
+					if (Margin < 20)
 					{
 						if (M > 180)
 							Anim.Play ("SketchyFakieLeft");
@@ -2348,14 +2348,14 @@ public class PlayerScript : MonoBehaviour
 						EndTrickLine(true, false, 2);
 					}
 				}
-				// AcceptAngle - Hip equals MModel. Landing within 10 degrees of straight after
+				// AcceptAngle - Margin equals YawOff. Landing within 10 degrees of straight after
 				// more than 90 degrees of spin passes 0, which EndTrickLine treats as a perfect
 				// landing.
-				if (AcceptAngle - Hip < 10)
+				if (AcceptAngle - Margin < 10)
 					if (FlippedThisJump > 90 || FlippedThisJump < -90)
-						TimesTmpToAdd=0; //Landed straight after flipping, counts as a perfect landing
-				AcceptAngle = Anglet;
-				if (Communism)
+						PerfLanding=0; //Landed straight after flipping, counts as a perfect landing
+				AcceptAngle = SavedAcceptAngle;
+				if (Missed)
 					StartCoroutine(Fall (true)); //If too sketchy, fall
 				else
 				{
@@ -2366,7 +2366,7 @@ public class PlayerScript : MonoBehaviour
 					{
 						Balance = 0;
 						BalanceSpeed = 0.4f;
-						EndTrickLine(true, false, TimesTmpToAdd);
+						EndTrickLine(true, false, PerfLanding);
 						JumpFrom=0;
 						ChallengeCheck();
 					}
@@ -2379,10 +2379,10 @@ public class PlayerScript : MonoBehaviour
 	}
 	
 	public virtual void ChallengeCheck(){ //Finish challenge tricks!
-		float FlippedErine=FlippedThisJump;
-		if (FlippedErine < 0)
-			FlippedErine *= -1;
-		StartCoroutine(MenToMap.GetComponent<MenuToMap>().ChallengeTry(ChallengeManualedFor, ChallengeSlidedFor, FlippedErine, ChallengeGrabbedFor, LastTrickPoints));
+		float FlippedAbs=FlippedThisJump;
+		if (FlippedAbs < 0)
+			FlippedAbs *= -1;
+		StartCoroutine(MenToMap.GetComponent<MenuToMap>().ChallengeTry(ChallengeManualedFor, ChallengeSlidedFor, FlippedAbs, ChallengeGrabbedFor, LastTrickPoints));
 		ChallengeReset();
 	}
 	
@@ -2483,8 +2483,8 @@ public class PlayerScript : MonoBehaviour
 	}
 	
 	public virtual void NewPoints(){ //Spawns new trick pts
-		Vector2 Itz = new Vector2(GUIPositions[12].x, 1-GUIPositions[12].y);
-		PointsLabel = ((GameObject)Instantiate(ptsPrefab, new Vector3(Itz.x, Itz.y, 0), Quaternion.identity)).transform;
+		Vector2 Pos = new Vector2(GUIPositions[12].x, 1-GUIPositions[12].y);
+		PointsLabel = ((GameObject)Instantiate(ptsPrefab, new Vector3(Pos.x, Pos.y, 0), Quaternion.identity)).transform;
 		PointsLabel.GetComponent<GUIText>().fontSize = (int)(_ScreenWidth*0.04f);
 		PointsLabel.GetComponent<GUIText>().text = TrickPointsThisFly.ToString();
 		PointsLabel.GetComponent<GUIText>().color=Color.green;
@@ -2561,30 +2561,30 @@ public class PlayerScript : MonoBehaviour
 				if (TheTrick == 0)
 					if (new Rect(_ScreenWidth* GUIPositions[0].x,_ScreenHeight* GUIPositions[0].y,_ScreenWidth* GUISizes[0].x,_ScreenWidth* GUISizes[0].y).Contains(pos))
 				{
-					Vector2 mod = new Vector2(_ScreenWidth* GUIPositions[0].x+_ScreenWidth* GUISizes[0].x*0.5f, _ScreenHeight* GUIPositions[0].y+_ScreenWidth* GUISizes[0].y*0.5f);
+					Vector2 Centre = new Vector2(_ScreenWidth* GUIPositions[0].x+_ScreenWidth* GUISizes[0].x*0.5f, _ScreenHeight* GUIPositions[0].y+_ScreenWidth* GUISizes[0].y*0.5f);
 					
-					float cal = Vector2.Distance(pos, mod);
+					float FromCentre = Vector2.Distance(pos, Centre);
 					// The middle of the trick circle (within 0.075 of screen width) is a dead
 					// zone. Outside it, the angle from straight up picks one of three 60-degree
 					// sectors on each side: tricks 1..3 left, 4..6 right.
-					if (cal > _ScreenWidth*0.075f)
+					if (FromCentre > _ScreenWidth*0.075f)
 					{
-						Vector2 moddd = pos-mod;
-						float kkk = Vector2.Angle(Vector2.up, moddd);
-						if (pos.x < mod.x) //Left
+						Vector2 Offset = pos-Centre;
+						float SectorAngle = Vector2.Angle(Vector2.up, Offset);
+						if (pos.x < Centre.x) //Left
 						{
-							if (kkk < 60)
+							if (SectorAngle < 60)
 								TheTrick = 3;
-							else if (kkk < 120)
+							else if (SectorAngle < 120)
 								TheTrick = 2;
 							else
 								TheTrick = 1;
 						}
 						else //Right
 						{
-							if (kkk < 60)
+							if (SectorAngle < 60)
 								TheTrick = 4;
-							else if (kkk < 120)
+							else if (SectorAngle < 120)
 								TheTrick = 5;
 							else
 								TheTrick = 6;
@@ -2876,17 +2876,17 @@ public class PlayerScript : MonoBehaviour
 		RaycastHit Hit;
 		if (Physics.Raycast(centerRay, -_transform.up, out Hit, 0.85f, GroundMask))
 		{
-			Quaternion Store = Quaternion.FromToRotation(_transform.up, Hit.normal) * _transform.rotation;
+			Quaternion GroundRot = Quaternion.FromToRotation(_transform.up, Hit.normal) * _transform.rotation;
 			// Tilt to the ground follows at 30 degrees per second at most, so bumps don't snap the
 			// bike.
-			_transform.rotation = Quaternion.RotateTowards(_transform.rotation, Store, Time.deltaTime*30);
+			_transform.rotation = Quaternion.RotateTowards(_transform.rotation, GroundRot, Time.deltaTime*30);
 			// The bike rides 0.679 above the hit point. When closer, it is pushed straight up.
 			// When between 0.679 and 0.85, it still counts as grounded and is left as is.
 			if (Hit.distance < 0.679f)
 			{
-				Vector3 V3Mem = _transform.position;
-				V3Mem.y += 0.679f-Hit.distance;
-				_transform.position = V3Mem;
+				Vector3 Pos = _transform.position;
+				Pos.y += 0.679f-Hit.distance;
+				_transform.position = Pos;
 			}
 			return true;
 		}
@@ -2898,13 +2898,13 @@ public class PlayerScript : MonoBehaviour
 			centerRay += _transform.forward*-0.25f;
 			if (Physics.Raycast(centerRay, -_transform.up, out Hit, 0.85f, GroundMask))
 			{
-				Quaternion Store = Quaternion.FromToRotation(_transform.up, Hit.normal) * _transform.rotation;
-				_transform.rotation = Quaternion.RotateTowards(_transform.rotation, Store, Time.deltaTime*30);
+				Quaternion GroundRot = Quaternion.FromToRotation(_transform.up, Hit.normal) * _transform.rotation;
+				_transform.rotation = Quaternion.RotateTowards(_transform.rotation, GroundRot, Time.deltaTime*30);
 				if (Hit.distance < 0.679f)
 				{
-					Vector3 V3Mem = _transform.position;
-					V3Mem.y += 0.679f-Hit.distance;
-					_transform.position = V3Mem;
+					Vector3 Pos = _transform.position;
+					Pos.y += 0.679f-Hit.distance;
+					_transform.position = Pos;
 				}
 				return true;
 			}
@@ -2980,8 +2980,8 @@ public class PlayerScript : MonoBehaviour
 			// Under 145 degrees between the wall's flat normal and heading is a glancing hit. The
 			// bike is turned along the wall and loses 20 percent speed. Anything more head-on is
 			// handled below as a bounce.
-			float ABC = Vector3.Angle(fwd, _transform.forward);
-			if (ABC < 145)
+			float WallAngle = Vector3.Angle(fwd, _transform.forward);
+			if (WallAngle < 145)
 			{
 				if (Rig)
 				if (Rig.mass < 20)
@@ -2989,25 +2989,26 @@ public class PlayerScript : MonoBehaviour
 				else
 					Rig.AddForceAtPosition(transform.forward * Rig.mass * 12*Speed, Hit.point);
 				
-				// ABC - 90 is the turn needed to run parallel. The cross product gives its side.
-				ABC -= 90;
+				// WallAngle - 90 is the turn needed to run parallel. The cross product gives its
+				// side.
+				WallAngle -= 90;
 				Vector3 Cross2 = Vector3.Cross(fwd, _transform.forward);
 				if (Cross2.y < 0)
-					ABC = -ABC;
+					WallAngle = -WallAngle;
 				
-				_transform.Rotate(Vector3.up * -ABC);
+				_transform.Rotate(Vector3.up * -WallAngle);
 				Speed *= (1-0.2f);
 				// A glancing hit of more than 15 degrees in the air starts a wall ride. This needs
 				// no trick held and no flip in progress. The ride gives back 25 percent speed and
 				// a small upward push.
 				if (!Grounded && !Falling && !WallRiding && Anim.GetInteger("Trick") == 0)
-					if (ABC > 15 || ABC < -15)
+					if (WallAngle > 15 || WallAngle < -15)
 					if (SaltoRotated == 0 || SaltoRotated > 330)
 				{
 					
 					WallRiding=true;
 					WallRideSide=1;
-					if (ABC < 0)
+					if (WallAngle < 0)
 						WallRideSide=-1;
 					Speed *= (1+0.25f);
 					_rigidbody.AddForce(Vector3.up*_rigidbody.mass*150);
@@ -3065,8 +3066,8 @@ public class PlayerScript : MonoBehaviour
 				}
 				else
 					Rig.AddForceAtPosition(transform.forward * Rig.mass * 2*Speed, Hit.point);
-				ABC = Vector3.Angle(fwd, Model.forward);
-				if (ABC < 90)
+				WallAngle = Vector3.Angle(fwd, Model.forward);
+				if (WallAngle < 90)
 				{
 					_transform.forward = Model.forward;
 					_transform.Rotate(Vector3.up * 180);
@@ -3237,15 +3238,15 @@ public class PlayerScript : MonoBehaviour
 		// the rider is more than that half length + 1.5 from it.
 		SlidePos = trans.position+trans.forward*SlideDist;
 		SlideDist += 1.5f;
-		float MofelMovt = Model.eulerAngles.y - trans.eulerAngles.y;
+		float ModelYaw = Model.eulerAngles.y - trans.eulerAngles.y;
 		Quaternion ModRot = GetModelRot();
 		
-		float Topzz = Vector3.Distance(_transform.position, trans.position);
-		Topzz-=0.2f;
-		int Dankon = 1;
+		float AlongRail = Vector3.Distance(_transform.position, trans.position);
+		AlongRail-=0.2f;
+		int RailDir = 1;
 		if (DirFloat > 90 || DirFloat < -90)
 		{
-			Dankon = -1;
+			RailDir = -1;
 			_transform.rotation = trans.rotation;
 			_transform.Rotate(Vector3.up * 180);
 		}
@@ -3256,30 +3257,30 @@ public class PlayerScript : MonoBehaviour
 		
 		Vector3 DirV3 = trans.position+_transform.forward*-10;
 		Vector3 DirVec3 = _transform.position - DirV3;
-		float angle2 = AngleDir(trans.forward, DirVec3, Vector3.up);
-		if (angle2 == 0)
-			angle2 = 1;
+		float Side = AngleDir(trans.forward, DirVec3, Vector3.up);
+		if (Side == 0)
+			Side = 1;
 		if (rightonly)
-			angle2 = 1;
+			Side = 1;
 		// Rails sharing a root keep the side the rider was already on, so chained sections don't
 		// flip sides.
 		if (IsSliding && PrevSliding.root == trans.root)
-			angle2 = SlideSide;
-		SlideSide = (int)angle2;
+			Side = SlideSide;
+		SlideSide = (int)Side;
 		int FromTrick = 0;
 		
-		// MofelMovt is the model yaw relative to the rail, in 0..360, with 180 taken off when
+		// ModelYaw is the model yaw relative to the rail, in 0..360, with 180 taken off when
 		// riding the rail backwards. Around 0 is forward, around 180 is switch, and 30..150 and
 		// 210..330 are sideways.
-		if (MofelMovt < 0)
-			MofelMovt +=360;
-		if (Dankon == -1)
-			MofelMovt -= 180;
-		if (MofelMovt < 0)
-			MofelMovt +=360;
+		if (ModelYaw < 0)
+			ModelYaw +=360;
+		if (RailDir == -1)
+			ModelYaw -= 180;
+		if (ModelYaw < 0)
+			ModelYaw +=360;
 		int ToTrick = 0;
 		
-		if (MofelMovt > 330 || MofelMovt < 30)
+		if (ModelYaw > 330 || ModelYaw < 30)
 		{
 			FromTrick = 1;
 			
@@ -3288,7 +3289,7 @@ public class PlayerScript : MonoBehaviour
 			if (Manual == 2)
 				FromTrick = 6;
 		}
-		if (MofelMovt > 150 && MofelMovt < 210)
+		if (ModelYaw > 150 && ModelYaw < 210)
 		{
 			FromTrick = 2;
 			if (Manual == 1)
@@ -3297,7 +3298,7 @@ public class PlayerScript : MonoBehaviour
 				FromTrick = 12;
 			ToTrick = 1;
 		}
-		if (MofelMovt > 30 && MofelMovt < 150)
+		if (ModelYaw > 30 && ModelYaw < 150)
 		{
 			FromTrick = 3;
 			ToTrick = 2;
@@ -3309,20 +3310,20 @@ public class PlayerScript : MonoBehaviour
 			
 			if (Manual == 1 || rightonly)
 			{
-				if (MofelMovt < 90) //Between 30 and 90. One Hand
+				if (ModelYaw < 90) //Between 30 and 90. One Hand
 				{
 					FromTrick = 10;
-					if (Dankon == -1)
+					if (RailDir == -1)
 						ToTrick = 0;
 					else
 						ToTrick = 1;
-					if (angle2 == -1)
+					if (Side == -1)
 						ToTrick = 0;
 				}
 				else //Between 90 and 150. One hand
 				{
 					FromTrick = 9;
-					if (Dankon == -1 && angle2 == 1)
+					if (RailDir == -1 && Side == 1)
 						ToTrick = 1;
 					else
 						ToTrick = 0;
@@ -3333,20 +3334,20 @@ public class PlayerScript : MonoBehaviour
 			}
 			if (Manual == 2)
 			{
-				if (MofelMovt < 90) //Between 30 and 90. One Hand
+				if (ModelYaw < 90) //Between 30 and 90. One Hand
 				{
 					FromTrick = 8;
-					if (Dankon == -1 && angle2 == 1)
+					if (RailDir == -1 && Side == 1)
 						ToTrick = 0;
 					else
 						ToTrick = 1;
-					if (angle2 == -1)
+					if (Side == -1)
 						ToTrick = 0;
 				}
 				else //Between 90 and 150. One hand
 				{
 					FromTrick = 7;
-					if (Dankon == -1 && angle2 == 1)
+					if (RailDir == -1 && Side == 1)
 						ToTrick = 1;
 					else
 						ToTrick = 0;
@@ -3355,7 +3356,7 @@ public class PlayerScript : MonoBehaviour
 					FromTrick+=6;
 			}
 		}
-		if (MofelMovt > 210 && MofelMovt < 330)
+		if (ModelYaw > 210 && ModelYaw < 330)
 		{
 			FromTrick = 4;
 			ToTrick = 2;
@@ -3367,20 +3368,20 @@ public class PlayerScript : MonoBehaviour
 			
 			if (Manual == 1 || rightonly)
 			{
-				if (MofelMovt < 270) //Between 210 and 270. One Hand
+				if (ModelYaw < 270) //Between 210 and 270. One Hand
 				{
 					FromTrick = 10;
-					if (Dankon == -1 && angle2 == 1)
+					if (RailDir == -1 && Side == 1)
 						ToTrick = 0;
 					else
 						ToTrick = 1;
-					if (angle2 == -1)
+					if (Side == -1)
 						ToTrick = 0;
 				}
 				else //Between 270 and 330. One hand
 				{
 					FromTrick = 9;
-					if (Dankon == -1 && angle2 == 1)
+					if (RailDir == -1 && Side == 1)
 						ToTrick = 1;
 					else
 						ToTrick = 0;
@@ -3390,20 +3391,20 @@ public class PlayerScript : MonoBehaviour
 			}
 			if (Manual == 2)
 			{
-				if (MofelMovt < 270) //Between 210 and 270. One Hand
+				if (ModelYaw < 270) //Between 210 and 270. One Hand
 				{
 					FromTrick = 8;
-					if (Dankon == -1 && angle2 == 1)
+					if (RailDir == -1 && Side == 1)
 						ToTrick = 0;
 					else
 						ToTrick = 1;
-					if (angle2 == -1)
+					if (Side == -1)
 						ToTrick = 0;
 				}
 				else //Between 270 and 330. One hand
 				{
 					FromTrick = 7;
-					if (Dankon == -1 && angle2 == 1)
+					if (RailDir == -1 && Side == 1)
 						ToTrick = 1;
 					else
 						ToTrick = 0;
@@ -3446,14 +3447,14 @@ public class PlayerScript : MonoBehaviour
 		}
 		Anim.SetInteger("Slide",FromTrick);
 		
-		Vector3 AddZ = trans.position+trans.forward*Topzz;
+		Vector3 AddZ = trans.position+trans.forward*AlongRail;
 		AddZ.y += 0.4f;
 		// Sideways slides sit almost on the rail centre. The others sit railwidth to the chosen
 		// side.
 		if (FromTrick == 3 || FromTrick == 4)
-			AddZ += trans.right*0.02f*angle2;
+			AddZ += trans.right*0.02f*Side;
 		else
-			AddZ += trans.right * railwidth*angle2;
+			AddZ += trans.right * railwidth*Side;
 		LockWantedPos = AddZ;
 		LockForMove=1;
 		if (!IsSliding)
@@ -3691,39 +3692,39 @@ public class PlayerScript : MonoBehaviour
 		Vector3 Pos = new Vector3(GUIPositions[13].x, 1-GUIPositions[13].y, 0);
 		if (trickname.Equals("Variety"))
 		{
-			Transform Lala;
+			Transform Label;
 			
 			Pos = new Vector3(GUIPositions[15].x, 1-GUIPositions[15].y, 0);
 			Pos.x+=0.1f;
-			Lala = ((GameObject)Instantiate(ptsPrefab, Pos, Quaternion.identity)).transform;
-			Lala.GetComponent<GUIText>().fontSize = (int)(_ScreenWidth*0.04f);
-			Lala.GetComponent<GUIText>().text = trickname;
-			Lala.GetComponent<GUIText>().color = Color.green;
-			Lala.GetComponent<GuiTextScript>().SizeUp();
+			Label = ((GameObject)Instantiate(ptsPrefab, Pos, Quaternion.identity)).transform;
+			Label.GetComponent<GUIText>().fontSize = (int)(_ScreenWidth*0.04f);
+			Label.GetComponent<GUIText>().text = trickname;
+			Label.GetComponent<GUIText>().color = Color.green;
+			Label.GetComponent<GuiTextScript>().SizeUp();
 		}
 		else if (trickname.Equals("Sketchy"))
 		{
-			Transform Lala;
+			Transform Label;
 			
 			Pos = new Vector3(GUIPositions[15].x, 1-GUIPositions[15].y, 0);
 			Pos.x+=0.1f;
-			Lala = ((GameObject)Instantiate(ptsPrefab, Pos, Quaternion.identity)).transform;
-			Lala.GetComponent<GUIText>().fontSize = (int)(_ScreenWidth*0.04f);
-			Lala.GetComponent<GUIText>().text = trickname;
-			Lala.GetComponent<GUIText>().color = Color.red;
-			Lala.GetComponent<GuiTextScript>().SizeUp();
+			Label = ((GameObject)Instantiate(ptsPrefab, Pos, Quaternion.identity)).transform;
+			Label.GetComponent<GUIText>().fontSize = (int)(_ScreenWidth*0.04f);
+			Label.GetComponent<GUIText>().text = trickname;
+			Label.GetComponent<GUIText>().color = Color.red;
+			Label.GetComponent<GuiTextScript>().SizeUp();
 		}
 		else if (trickname.Equals("Perfect"))
 		{
-			Transform Lala;
+			Transform Label;
 			
 			Pos = new Vector3(GUIPositions[15].x, 1-GUIPositions[15].y, 0);
 			Pos.x+=0.1f;
-			Lala = ((GameObject)Instantiate(ptsPrefab, Pos, Quaternion.identity)).transform;
-			Lala.GetComponent<GUIText>().fontSize = (int)(_ScreenWidth*0.04f);
-			Lala.GetComponent<GUIText>().text = trickname;
-			Lala.GetComponent<GUIText>().color = Color.green;
-			Lala.GetComponent<GuiTextScript>().SizeUp();
+			Label = ((GameObject)Instantiate(ptsPrefab, Pos, Quaternion.identity)).transform;
+			Label.GetComponent<GUIText>().fontSize = (int)(_ScreenWidth*0.04f);
+			Label.GetComponent<GUIText>().text = trickname;
+			Label.GetComponent<GUIText>().color = Color.green;
+			Label.GetComponent<GuiTextScript>().SizeUp();
 		}
 		else
 		{
@@ -3753,7 +3754,7 @@ public class PlayerScript : MonoBehaviour
 		else
 		{
 		string doublestring;
-			string tiredstring;
+			string prevdoublestring;
 		// An empty name or Salto only refreshes the prefixes and leaves the chain text alone.
 		if (trickname != "" && trickname != "Salto")
 		{
@@ -3769,11 +3770,11 @@ public class PlayerScript : MonoBehaviour
 							CurTrickName+=" to "+doublestring;
 						else
 						{
-							tiredstring = GetStringForDouble(doubler-1)+trickname;
+							prevdoublestring = GetStringForDouble(doubler-1)+trickname;
 							// A higher repeat replaces the last repeat instead of adding to it: "A
 							// to Double B" becomes "A to Triple B". The old prefix is rebuilt with
 							// doubler - 1 so its length is known.
-							CurTrickName = CurTrickName.Substring(0, CurTrickName.Length-tiredstring.Length) + doublestring;
+							CurTrickName = CurTrickName.Substring(0, CurTrickName.Length-prevdoublestring.Length) + doublestring;
 						}
 					}
 					else if (doubler == 0)
@@ -3791,19 +3792,19 @@ public class PlayerScript : MonoBehaviour
 		
 		
 		
-		string SaltoSalto="";
+		string FlipPrefix="";
 		if (SaltoTimes > 0)
-			SaltoSalto = GetStringForDouble(SaltoTimes-1) + "Flip ";
+			FlipPrefix = GetStringForDouble(SaltoTimes-1) + "Flip ";
 		
 		// FlippedTmp counts half turns. 2 shows as a "360 " prefix.
-		float TmpTmp = FlippedTmp*180;
-		string VinkelVink = "";
-		if (TmpTmp > 0)
-			VinkelVink = TmpTmp+" ";
+		float SpinDegrees = FlippedTmp*180;
+		string SpinPrefix = "";
+		if (SpinDegrees > 0)
+			SpinPrefix = SpinDegrees+" ";
 		
 		
 		
-		CurrentPtsPrefab.GetComponent<GUIText>().text = VinkelVink + SaltoSalto + CurTrickName;
+		CurrentPtsPrefab.GetComponent<GUIText>().text = SpinPrefix + FlipPrefix + CurTrickName;
 		}
 	}
 	
