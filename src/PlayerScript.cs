@@ -1497,7 +1497,6 @@ public class PlayerScript : MonoBehaviour
 			ReturnQuat = Model.rotation;
 		else
 		{
-			
 			// The model reading is taken as if the flip were undone: the salto pivot is rotated
 			// back, read and restored. Rails then get the model yaw without the pitch of the flip.
 			SaltoObj.Rotate(Vector3.right * SaltoRotated * SaltoDir * -1);
